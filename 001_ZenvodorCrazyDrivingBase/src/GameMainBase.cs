@@ -1,7 +1,6 @@
 #region Using Directives
 
 using System;
-using Android.Widget;
 using Cocos2D;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

@@ -6,9 +6,7 @@ using Microsoft.Xna.Framework.Content;
 using Android.Util;
 using Android.Content;
 using Android.App;
-using Android.Runtime;
 using Microsoft.Xna.Framework.Input.Touch;
-using Android.Graphics.Drawables;
 
 using Zenvodor.Common.Services.Game.Notifications;
 

@@ -2,7 +2,6 @@ using System;
 
 using Microsoft.Xna.Framework;
 using Cocos2D;
-using Zenvodor.Common.Cocos2d.Components;
 using Zenvodor.CrazyDrivingBase.Domain;
 using Zenvodor.CrazyDrivingBase.Res.Strings;
 

@@ -4,7 +4,6 @@ using System.Xml.Serialization;
 using Zenvodor.CrazyDrivingBase.Domain;
 using Zenvodor.Common.Common;
 using Zenvodor.Common.Services.Logging;
-using Zenvodor.Common.Services.FileSystem;
 using Zenvodor.CrazyDrivingBase.Common;
 using Cocos2D;
 using Zenvodor.Common.Services.PhoneService;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using Microsoft.Xna.Framework;
 using Cocos2D;
-using Zenvodor.Common.Cocos2d.Components;
 using Zenvodor.CrazyDrivingBase.Domain;
 
 namespace Zenvodor.CrazyDrivingBase.Engine

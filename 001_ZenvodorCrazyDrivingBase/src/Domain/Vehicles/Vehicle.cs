@@ -7,10 +7,11 @@ using FarseerPhysics.Collision.Shapes;
 using FarseerPhysics.Common;
 using FarseerPhysics.Dynamics;
 using Zenvodor.CrazyDrivingBase.Engine;
+using Zenvodor.CrazyDrivingBase.Domain.Vehicles;
 
 #endregion
 
-namespace Zenvodor.CrazyDrivingBase.Domain.Vehicles
+namespace Zenvodor.CrazyDrivingBase.Domain
 {
 	/// <summary>
 	/// Every subclass that can be stored as a Vehicle must be listed here, or XmlSerializer cannot

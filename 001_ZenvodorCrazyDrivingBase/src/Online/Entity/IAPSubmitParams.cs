@@ -1,5 +1,4 @@
 using Zenvodor.Common.Common;
-using Zenvodor.Common.Services.Rest;
 
 namespace Zenvodor.CrazyDrivingBase.Online.Entity
 {

@@ -1,6 +1,3 @@
-using Zenvodor.CrazyDrivingBase.Entity;
-using Zenvodor.CrazyDrivingBase.Vehicle.Entity;
-using Zenvodor.CrazyDrivingBase.Track.Entity;
 using Zenvodor.CrazyDrivingBase.Domain;
 
 namespace Zenvodor.CrazyDrivingBase.Online.Entity

@@ -4,7 +4,6 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Common
     using Cocos2D;
     using Microsoft.Xna.Framework.Input.Touch;
     using Zenvodor.CrazyDrivingBase.Common;
-    using Zenvodor.CrazyDrivingBase.Exceptions;
     using Zenvodor.CrazyDrivingBase.Res.Strings;
     using Zenvodor.CrazyDrivingBase.Scenes.Controls;
     using Zenvodor.CrazyDrivingBase.Scenes.CarDealer;
@@ -15,7 +14,6 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Common
     using Zenvodor.CrazyDrivingBase.Scenes.PaintShop;
     using Zenvodor.CrazyDrivingBase.Scenes.PartsShop;
     using Zenvodor.CrazyDrivingBase.Scenes.RaceCreateOnChallenge;
-    using Zenvodor.CrazyDrivingBase.Scenes.RaceCreateOnTournament;
     using Zenvodor.CrazyDrivingBase.Scenes.RaceListOnHistoryChallenges;
     using Zenvodor.CrazyDrivingBase.Scenes.RaceListOnHistoryTournaments;
     using Zenvodor.CrazyDrivingBase.Scenes.RaceListOnOpenChallenges;
@@ -24,8 +22,6 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Common
     using Zenvodor.CrazyDrivingBase.Scenes.Tuning;
     using Zenvodor.CrazyDrivingBase.Scenes.VehicleSelection;
     using Zenvodor.Common.Cocos2d.Controls;
-    using Zenvodor.Common.Cocos2d.Scenes;
-    using Zenvodor.Common.Core.Extensions;
 
     /// <summary>
     /// Full-screen tip overlay: a character slides up from the bottom, then a speech bubble

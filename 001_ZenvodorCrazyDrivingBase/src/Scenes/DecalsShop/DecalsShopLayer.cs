@@ -4,11 +4,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Android.App;
-using Android.Content.PM;
 using Android.OS;
 using Android.Util;
 using Android.Views;
-using Android.Widget;
 using Cocos2D;
 using Microsoft.Xna.Framework.Input.Touch;
 using Zenvodor.Common.Cocos2d.Controls;
@@ -17,7 +15,6 @@ using Zenvodor.CrazyDrivingBase.Engine;
 using Zenvodor.CrazyDrivingBase.Res.Strings;
 using Zenvodor.CrazyDrivingBase.Scenes.Common;
 using Zenvodor.CrazyDrivingBase.Scenes.Controls;
-using Zenvodor.CrazyDrivingBase.Vehicles;
 using Zenvodor.CrazyDrivingBase.Domain;
 
 #endregion

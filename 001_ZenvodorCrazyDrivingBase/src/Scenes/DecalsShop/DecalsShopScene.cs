@@ -1,8 +1,6 @@
 using Cocos2D;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
-using Zenvodor.Common.Services.Interfaces;
-using Zenvodor.CrazyDrivingBase.Data;
 using Zenvodor.CrazyDrivingBase.Res.Strings;
 using Zenvodor.CrazyDrivingBase.Scenes.Common;
 

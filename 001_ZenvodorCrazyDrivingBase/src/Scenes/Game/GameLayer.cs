@@ -7,12 +7,10 @@ using FarseerPhysics.Dynamics;
 using Microsoft.Xna.Framework;
 using Zenvodor.CrazyDrivingBase.Common;
 using Zenvodor.CrazyDrivingBase.Engine;
-using Zenvodor.CrazyDrivingBase.Engine.Data.Challenges;
 using Zenvodor.CrazyDrivingBase.Scenes.Common;
 using Zenvodor.CrazyDrivingBase.Scenes.Controls;
 using Zenvodor.CrazyDrivingBase.Scenes.Game.Items;
 using Zenvodor.CrazyDrivingBase.Scenes.Vehicles;
-using Zenvodor.Services;
 
 namespace Zenvodor.CrazyDrivingBase.Scenes.Game
 {

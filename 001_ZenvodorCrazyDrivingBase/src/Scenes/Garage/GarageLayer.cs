@@ -4,22 +4,16 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Garage
     using Cocos2D;
     using Microsoft.Xna.Framework.Input.Touch;
     using Zenvodor.CrazyDrivingBase.Common;
-    using Zenvodor.CrazyDrivingBase.Exceptions;
     using Zenvodor.CrazyDrivingBase.Res.Strings;
     using Zenvodor.CrazyDrivingBase.Scenes.Common;
     using Zenvodor.CrazyDrivingBase.Scenes.Controls;
-    using Zenvodor.CrazyDrivingBase.Scenes.CustomRaceMenu;
     using Zenvodor.CrazyDrivingBase.Scenes.DecalsShop;
     using Zenvodor.CrazyDrivingBase.Scenes.Main;
     using Zenvodor.CrazyDrivingBase.Scenes.PaintShop;
     using Zenvodor.CrazyDrivingBase.Scenes.PartsShop;
-    using Zenvodor.CrazyDrivingBase.Scenes.RaceHistoryMenu;
     using Zenvodor.CrazyDrivingBase.Scenes.Tuning;
     using Zenvodor.CrazyDrivingBase.Scenes.Vehicles;
     using Zenvodor.Common.Cocos2d.Controls;
-    using Zenvodor.Common.Cocos2d.Scenes;
-    using Zenvodor.Common.Core.Extensions;
-    using Zenvodor.Common.Json;
 
     /// <summary>
     /// Garage screen: the selected car slides in a panel that follows horizontal swipes, with a

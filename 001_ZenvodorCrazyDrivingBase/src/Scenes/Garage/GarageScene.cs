@@ -2,9 +2,7 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Garage
 {
     using Cocos2D;
     using Zenvodor.CrazyDrivingBase.Common;
-    using Zenvodor.CrazyDrivingBase.Exceptions;
     using Zenvodor.CrazyDrivingBase.Scenes.Common;
-    using Zenvodor.Common.Cocos2d.Scenes;
 
     public class GarageScene : BaseScene
     {

@@ -3,18 +3,12 @@ using System.Linq;
 
 using Cocos2D;
 using Microsoft.Xna.Framework;
-using Zenvodor.CrazyDrivingBase.Res;
 using Zenvodor.Common.Cocos2d.Controls;
 using Zenvodor.CrazyDrivingBase.Scenes.Common;
 using Zenvodor.CrazyDrivingBase.Common;
 using Zenvodor.CrazyDrivingBase.Scenes.IAP;
-using Zenvodor.CrazyDrivingBase.Scenes.Items.Battle;
-using Zenvodor.CrazyDrivingBase.GameData.Items;
-using Zenvodor.CrazyDrivingBase.GameData.Spells;
-using Zenvodor.CrazyDrivingBase.GameData.Objects;
 using Zenvodor.CrazyDrivingBase.Res.Strings;
 using Zenvodor.CrazyDrivingBase.Scenes.Controls;
-using Zenvodor.CrazyDrivingBase.GameData.Objects.Items;
 using Zenvodor.Common.Services.Store;
 using Zenvodor.CrazyDrivingBase.Engine;
 

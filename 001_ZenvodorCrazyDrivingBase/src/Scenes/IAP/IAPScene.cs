@@ -1,6 +1,5 @@
 using Cocos2D;
 using Zenvodor.CrazyDrivingBase.Common;
-using Zenvodor.CrazyDrivingBase.Res;
 using Zenvodor.CrazyDrivingBase.Scenes.Common;
 
 namespace Zenvodor.CrazyDrivingBase.Scenes.IAP

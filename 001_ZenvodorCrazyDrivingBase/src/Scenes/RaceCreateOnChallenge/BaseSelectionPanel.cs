@@ -1,8 +1,6 @@
 using Cocos2D;
 using Zenvodor.CrazyDrivingBase.Domain;
 using Zenvodor.CrazyDrivingBase.Res.Strings;
-using Zenvodor.CrazyDrivingBase.Res.Particles;
-using Zenvodor.CrazyDrivingBase.Res.Images;
 using Zenvodor.CrazyDrivingBase.Scenes.Controls;
 using Zenvodor.Common.Cocos2d.Controls;
 using Zenvodor.CrazyDrivingBase.Common;
@@ -11,7 +9,6 @@ using Zenvodor.CrazyDrivingBase.Online.Entity;
 using Zenvodor.CrazyDrivingBase.Online;
 using Zenvodor.CrazyDrivingBase.Scenes.Common;
 using Zenvodor.CrazyDrivingBase.Scenes.VehicleSelection;
-using Zenvodor.CrazyDrivingBase.Scenes.Parts;
 
 namespace Zenvodor.CrazyDrivingBase.Scenes.RaceCreateOnChallenge
 {

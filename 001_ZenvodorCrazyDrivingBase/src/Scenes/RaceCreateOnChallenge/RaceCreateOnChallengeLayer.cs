@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using Cocos2D;
 using Zenvodor.CrazyDrivingBase.Domain;
 using Zenvodor.CrazyDrivingBase.Res.Strings;
-using Zenvodor.CrazyDrivingBase.Res.Particles;
-using Zenvodor.CrazyDrivingBase.Res.Images;
 using Zenvodor.CrazyDrivingBase.Scenes.Controls;
 using Zenvodor.Common.Cocos2d.Controls;
 using Zenvodor.CrazyDrivingBase.Common;
@@ -13,7 +11,6 @@ using Zenvodor.CrazyDrivingBase.Online.Entity;
 using Zenvodor.CrazyDrivingBase.Online;
 using Zenvodor.CrazyDrivingBase.Scenes.Common;
 using Zenvodor.CrazyDrivingBase.Scenes.VehicleSelection;
-using Zenvodor.CrazyDrivingBase.Scenes.Parts;
 
 namespace Zenvodor.CrazyDrivingBase.Scenes.RaceCreateOnChallenge
 {

@@ -1,6 +1,6 @@
 using Cocos2D;
 using Zenvodor.CrazyDrivingBase.Common;
-using Zenvodor.Common.Services;
+using Zenvodor.CrazyDrivingBase.Scenes.Common;
 
 namespace Zenvodor.CrazyDrivingBase.Scenes.RaceCreateOnChallenge
 {

@@ -1,14 +1,9 @@
 using System;
 using Cocos2D;
 using Microsoft.Xna.Framework.Input;
-using Zenvodor.CrazyDrivingBase.Scenes.UiPanels.Generics;
-using Zenvodor.Common.Cocos2d.ComboItems;
-using Zenvodor.CrazyDrivingBase.Entity;
 using Zenvodor.CrazyDrivingBase.Common;
 using Zenvodor.Common.Cocos2d.Controls;
-using Zenvodor.CrazyDrivingBase.Sound;
 using Zenvodor.Common.Cocos2d;
-using Zenvodor.Common;
 using Microsoft.Xna.Framework;
 using Zenvodor.CrazyDrivingBase.Scenes.Controls;
 using Zenvodor.CrazyDrivingBase.Res.Strings;

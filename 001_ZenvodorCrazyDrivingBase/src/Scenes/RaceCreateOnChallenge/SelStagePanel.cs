@@ -1,16 +1,11 @@
 using System.Collections.Generic;
 using Cocos2D;
 using Microsoft.Xna.Framework.Input;
-using Zenvodor.CrazyDrivingBase.Scenes.UiPanels.Generics;
-using Zenvodor.Common.Cocos2d.ComboItems;
-using Zenvodor.CrazyDrivingBase.Entity;
 using Zenvodor.CrazyDrivingBase.Common;
 using Zenvodor.Common.Cocos2d.Controls;
-using Zenvodor.CrazyDrivingBase.Sound;
 using Zenvodor.CrazyDrivingBase.Engine;
 using Zenvodor.CrazyDrivingBase.Domain;
 using Zenvodor.Common.Cocos2d;
-using Zenvodor.Common;
 using Microsoft.Xna.Framework;
 using Zenvodor.CrazyDrivingBase.Scenes.Controls;
 

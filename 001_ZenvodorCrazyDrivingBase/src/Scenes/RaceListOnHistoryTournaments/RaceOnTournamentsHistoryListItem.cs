@@ -3,7 +3,6 @@ using System.Linq;
 using Cocos2D;
 using Zenvodor.Common.Cocos2d.Controls;
 using Zenvodor.CrazyDrivingBase.Common;
-using Zenvodor.CrazyDrivingBase.Entity;
 using Zenvodor.CrazyDrivingBase.Res.Strings;
 using Zenvodor.CrazyDrivingBase.Online.Entity;
 

@@ -1,7 +1,6 @@
 using Cocos2D;
 using Zenvodor.CrazyDrivingBase.Online.Entity;
 using Zenvodor.CrazyDrivingBase.Common;
-using Zenvodor.CrazyDrivingBase.Scenes.ListItem;
 using Zenvodor.Common.Cocos2d.Controls;
 using Zenvodor.CrazyDrivingBase.Scenes.Controls;
 

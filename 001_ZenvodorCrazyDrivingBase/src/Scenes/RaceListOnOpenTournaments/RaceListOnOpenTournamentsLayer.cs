@@ -6,9 +6,6 @@ using Zenvodor.CrazyDrivingBase.Common;
 using Zenvodor.CrazyDrivingBase.Online;
 using Zenvodor.CrazyDrivingBase.Online.Entity;
 using Zenvodor.Common.Cocos2d.Controls;
-using Zenvodor.Common.Services.Common;
-using Zenvodor.CrazyDrivingBase.Domain.Entity;
-using Zenvodor.CrazyDrivingBase.Events.Entity;
 using Zenvodor.CrazyDrivingBase.Scenes.VehicleSelection;
 using Zenvodor.CrazyDrivingBase.Domain;
 

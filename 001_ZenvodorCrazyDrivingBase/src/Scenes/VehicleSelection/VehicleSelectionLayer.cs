@@ -8,7 +8,6 @@ using Zenvodor.CrazyDrivingBase.Scenes.Controls;
 using Zenvodor.CrazyDrivingBase.Res.Strings;
 using Zenvodor.CrazyDrivingBase.Common;
 using Zenvodor.CrazyDrivingBase.Domain;
-using Zenvodor.CrazyDrivingBase.Orm;
 using Zenvodor.CrazyDrivingBase.Engine;
 using Microsoft.Xna.Framework.Input.Touch;
 using Zenvodor.CrazyDrivingBase.Scenes.Game;

@@ -6,7 +6,6 @@ using Zenvodor.CrazyDrivingBase.Domain;
 using Zenvodor.CrazyDrivingBase.Common;
 using Zenvodor.CrazyDrivingBase.Engine;
 using Zenvodor.Common.Cocos2d;
-using Zenvodor.Common.Services;
 using Zenvodor.Common.Cocos2d.Controls;
 
 namespace Zenvodor.CrazyDrivingBase.Scenes.Vehicles

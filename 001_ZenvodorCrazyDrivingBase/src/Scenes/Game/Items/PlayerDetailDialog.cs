@@ -1,7 +1,6 @@
 using System;
 using Cocos2D;
 using Zenvodor.CrazyDrivingBase.Common;
-using Zenvodor.CrazyDrivingBase.Res.Images;
 using Zenvodor.CrazyDrivingBase.Res.Strings;
 using Zenvodor.CrazyDrivingBase.Scenes.Common;
 using Zenvodor.CrazyDrivingBase.Scenes.Controls;
@@ -11,7 +10,6 @@ using Zenvodor.CrazyDrivingBase.Scenes.Vehicles;
 using Zenvodor.CrazyDrivingBase.Engine;
 using Zenvodor.CrazyDrivingBase.Online;
 using Zenvodor.CrazyDrivingBase.Online.Entity;
-using Zenvodor.Common.Common.Json;
 
 namespace Zenvodor.CrazyDrivingBase.Scenes.Game.Items
 {
