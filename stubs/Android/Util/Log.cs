@@ -1,0 +1,14 @@
+// Stand-in for Android.Util.Log: writes to standard error.
+using System;
+
+namespace Android.Util
+{
+	public static class Log
+	{
+		public static int Error(string tag, Java.Lang.Throwable tr, string msg)
+		{
+			Console.Error.WriteLine("E/" + tag + ": " + msg + " " + tr);
+			return 0;
+		}
+	}
+}
