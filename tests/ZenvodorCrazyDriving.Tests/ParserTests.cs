@@ -48,7 +48,7 @@ namespace ZenvodorCrazyDriving.Tests
 
             var failed = UpdatePlayerParser.ParseResult(Args<DownloadStringCompletedEventArgs>(null, new WebException("down")));
             Assert.Equal(CDRes.online_err_connection, failed.ErrorMessage);
-            var cancelled = UpdatePlayerParser.ParseResult(Args<DownloadStringCompletedEventArgs>(null, null, true));
+            var cancelled = UpdatePlayerParser.ParseResult(Args<DownloadStringCompletedEventArgs>(null, new WebException("cancelled", WebExceptionStatus.RequestCanceled), true));
             Assert.True(cancelled.IsCancelled);
             Assert.False(cancelled.HasError);
         }

@@ -15,6 +15,12 @@ namespace Android.Content
 
 		public ContentResolver ContentResolver { get { return ContentResolver.Instance; } }
 
+		/// <summary>The app's package: its assembly name in lower case, as the build names it by default.</summary>
+		public string PackageName
+		{
+			get { return Android.App.Host.App == null ? null : Android.App.Host.App.GetName().Name.ToLowerInvariant(); }
+		}
+
 		public Java.Lang.Object GetSystemService(string name)
 		{
 			return name == NotificationService ? new Android.App.NotificationManager() : null;

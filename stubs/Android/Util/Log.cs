@@ -10,5 +10,17 @@ namespace Android.Util
 			Console.Error.WriteLine("E/" + tag + ": " + msg + " " + tr);
 			return 0;
 		}
+
+		public static int Info(string tag, string msg)
+		{
+			Console.Error.WriteLine("I/" + tag + ": " + msg);
+			return 0;
+		}
+
+		public static int Error(string tag, string msg)
+		{
+			Console.Error.WriteLine("E/" + tag + ": " + msg);
+			return 0;
+		}
 	}
 }

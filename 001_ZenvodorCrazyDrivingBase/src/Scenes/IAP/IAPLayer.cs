@@ -125,7 +125,7 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.IAP
         {
             var winSize = CCDirector.SharedDirector.WinSize;
 
-            this.loadingPanel = new ServerLoadingPanel(winSize.Width / 100f * 90, winSize.Height / 100f * 60);
+            this.loadingPanel = new ServerLoadingPanel(winSize.Width / 100f * 90, winSize.Height / 100f * 60, null);
             this.loadingPanel.AnchorPoint = new CCPoint(0.5f, 0.5f);
             this.loadingPanel.Position = new CCPoint(winSize.Width / 2f, winSize.Height / 2f);
             this.AddChild(this.loadingPanel);

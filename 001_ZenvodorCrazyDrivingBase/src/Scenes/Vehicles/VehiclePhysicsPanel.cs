@@ -108,7 +108,7 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Vehicles
 			Body.CollisionCategories = Category.Cat3;
 			Body.CollidesWith = Category.Cat1 | Category.Cat2 | Category.Cat5; // no collision with the dummy body and car body
 
-			baseRearWheelPosition = Body.Position + VehicleHelper.GetWorldAbsolutePosition (ContentSizeInPixels, Vehicle.PartsLocation.WheelRearLocation);
+			baseRearWheelPosition = Body.Position + VehicleHelper.GetWorldAbsolutePosition (ContentSizeInPixels, Vehicle.PartsLocation.WheelRearLocation, true);
 			// Base reference for spring height tuning. It is positive when the wheel sits below
 			// the body centre.
 			baseRearWheelDistance = Body.Position.Y - baseRearWheelPosition.Y;
@@ -125,7 +125,7 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Vehicles
 			RearWheel.CollidesWith = Category.Cat1 | Category.Cat2 | Category.Cat5; // no collision with the dummy body and car body
 			RearWheel.Restitution = 0.3f;
 
-			baseFrontWheelPosition = Body.Position + VehicleHelper.GetWorldAbsolutePosition (ContentSizeInPixels, Vehicle.PartsLocation.WheelFrontLocation);
+			baseFrontWheelPosition = Body.Position + VehicleHelper.GetWorldAbsolutePosition (ContentSizeInPixels, Vehicle.PartsLocation.WheelFrontLocation, true);
 			baseFrontWheelDistance = Body.Position.Y - baseFrontWheelPosition.Y;
 			frontWheelSize = VehicleHelper.GetWorldAbsoluteSize (ContentSizeInPixels, Vehicle.PartsLocation.WheelFrontSize);
 			baseFrontWheelSize = frontWheelSize;
@@ -326,7 +326,7 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Vehicles
 			// Up to 40% of the base body-to-wheel distance. Value 100 moves the wheel 0.4 of that
 			// distance further down, measured from the untuned part location.
 			float pct = maxPctChange * valuePct / 100;
-			var wheelRearPos = Body.Position + VehicleHelper.GetWorldAbsolutePosition (ContentSizeInPixels, Vehicle.PartsLocation.WheelRearLocation);
+			var wheelRearPos = Body.Position + VehicleHelper.GetWorldAbsolutePosition (ContentSizeInPixels, Vehicle.PartsLocation.WheelRearLocation, true);
 			wheelRearPos.Y -= (baseRearWheelDistance / 100) * pct;
 			RearWheel.Position = wheelRearPos;
 			// The joint anchor is fixed when the joint is created, so the joint is rebuilt at the
@@ -338,7 +338,7 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Vehicles
 		{
 			float maxPctChange = 40;
 			float pct = maxPctChange * valuePct / 100;
-			var wheelFrontPos = Body.Position + VehicleHelper.GetWorldAbsolutePosition (ContentSizeInPixels, Vehicle.PartsLocation.WheelFrontLocation);
+			var wheelFrontPos = Body.Position + VehicleHelper.GetWorldAbsolutePosition (ContentSizeInPixels, Vehicle.PartsLocation.WheelFrontLocation, true);
 			wheelFrontPos.Y -= ((baseFrontWheelDistance / 100) * pct);
 			FrontWheel.Position = wheelFrontPos;
 			frontSpring = CreateWheelJoint (FrontWheel, baseFrontFrequency, baseFrontDamping, frontSpring);
@@ -363,9 +363,9 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Vehicles
 			// Lifts the body 4 world units (128 px). The wheels are put back at their untuned part
 			// locations under it, and spring height tuning is not reapplied.
 			Body.Position = new Vector2(Body.Position.X, Body.Position.Y +4f);
-			var wheelRearPos = Body.Position + VehicleHelper.GetWorldAbsolutePosition (ContentSizeInPixels, Vehicle.PartsLocation.WheelRearLocation);
+			var wheelRearPos = Body.Position + VehicleHelper.GetWorldAbsolutePosition (ContentSizeInPixels, Vehicle.PartsLocation.WheelRearLocation, true);
 			RearWheel.Position = wheelRearPos;
-			var wheelFrontPos = Body.Position + VehicleHelper.GetWorldAbsolutePosition (ContentSizeInPixels, Vehicle.PartsLocation.WheelFrontLocation);
+			var wheelFrontPos = Body.Position + VehicleHelper.GetWorldAbsolutePosition (ContentSizeInPixels, Vehicle.PartsLocation.WheelFrontLocation, true);
 			FrontWheel.Position = wheelFrontPos;
 
 			Body.Rotation = 0f;
@@ -380,7 +380,7 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Vehicles
 			// The exhaust point is taken in the back sprite's pixels and converted through
 			// bodyPanel, so it follows the body's position and rotation.
 			return bodyPanel.ConvertToWorldSpace (new CCPoint (
-				VehicleHelper.GetAbsolutePosition (spriteBodyBack.ContentSizeInPixels, Vehicle.PartsLocation.ExhaustLocation)
+				VehicleHelper.GetAbsolutePosition (spriteBodyBack.ContentSizeInPixels, Vehicle.PartsLocation.ExhaustLocation, true)
 			));
 		}
 	}
