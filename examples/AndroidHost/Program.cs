@@ -44,6 +44,7 @@ namespace AndroidHost
                     case "tap":
                         int id = ++touchId;
                         TouchPanel.AddTouch(id, TouchLocationState.Pressed, At(n[0], n[1]));
+                        if (n.Length > 2) { Touches(game); Frames(game, (int)n[2]); }   // held for N frames
                         TouchPanel.AddTouch(id, TouchLocationState.Released, At(n[0], n[1]));
                         Touches(game);
                         break;

@@ -42,6 +42,11 @@ namespace Cocos2D
 
 		public virtual void AddChild(CCNode child, int zOrder, int tag)
 		{
+			lock (Microsoft.Xna.Framework.Game.FrameLock) AddChildLocked(child, zOrder, tag);
+		}
+
+		void AddChildLocked(CCNode child, int zOrder, int tag)
+		{
 			if (child.Parent != null) throw new InvalidOperationException("child already added. It can't be added again");
 			child.ZOrder = zOrder;
 			child.Tag = tag;
@@ -67,8 +72,11 @@ namespace Cocos2D
 
 		public virtual void RemoveChild(CCNode child, bool cleanup)
 		{
-			if (child == null || !children.Contains(child)) return;
-			DetachChild(child, cleanup);
+			lock (Microsoft.Xna.Framework.Game.FrameLock)
+			{
+				if (child == null || !children.Contains(child)) return;
+				DetachChild(child, cleanup);
+			}
 		}
 
 		public void RemoveChildByTag(int tag) { RemoveChildByTag(tag, true); }
@@ -81,7 +89,8 @@ namespace Cocos2D
 
 		public virtual void RemoveAllChildrenWithCleanup(bool cleanup)
 		{
-			foreach (var c in children.ToArray()) DetachChild(c, cleanup);
+			lock (Microsoft.Xna.Framework.Game.FrameLock)
+				foreach (var c in children.ToArray()) DetachChild(c, cleanup);
 		}
 
 		public void RemoveFromParentAndCleanup(bool cleanup)

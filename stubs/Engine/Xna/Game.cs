@@ -11,7 +11,11 @@ namespace Microsoft.Xna.Framework
 		/// <summary>The activity the game runs in (set by AndroidGameActivity.OnCreate).</summary>
 		public static AndroidGameActivity Activity { get; internal set; }
 
-		readonly GameSynchronizationContext context = new GameSynchronizationContext();
+		/// <summary>Held for the whole of each frame; the engine's node tree takes it when changed, so work finishing
+		/// on other threads (web replies, the keyboard, background workers: MonoGame's game thread has no
+		/// synchronization context) waits for the frame to end.</summary>
+		internal static readonly object FrameLock = new object();
+
 		TimeSpan total;
 		bool initialized;
 
@@ -45,24 +49,24 @@ namespace Microsoft.Xna.Framework
 		/// <summary>As on Android: initialises the game (Initialize, components, LoadContent) and returns; the host then calls Tick once a frame.</summary>
 		public void Run()
 		{
-			context.Install();
 			if (GraphicsDevice == null) GraphicsDevice = new Graphics.GraphicsDevice();
 			if (!initialized) { initialized = true; Initialize(); }
 			SetActive(true);
 		}
 
-		/// <summary>One frame at TargetElapsedTime: the work posted to the game thread, then Update, then Draw.</summary>
+		/// <summary>One frame at TargetElapsedTime: Update, then Draw.</summary>
 		public void Tick()
 		{
 			if (IsExited) return;
-			context.Install();
-			context.RunPending();
-			total += TargetElapsedTime;
-			var time = new GameTime(total, TargetElapsedTime);
-			Input.GamePad.BeginFrame();
-			Input.Touch.TouchPanel.BeginFrame();
-			Update(time);
-			Draw(time);
+			lock (FrameLock)
+			{
+				total += TargetElapsedTime;
+				var time = new GameTime(total, TargetElapsedTime);
+				Input.GamePad.BeginFrame();
+				Input.Touch.TouchPanel.BeginFrame();
+				Update(time);
+				Draw(time);
+			}
 		}
 
 		/// <summary>Host: the app goes to the background (false) or comes back (true).</summary>

@@ -1,4 +1,4 @@
-// Stand-in for Cocos2D's CCControl (GUI extensions): a touchable control with a state, targets for its events, and one "control <Type> <title>" line when drawn (its own parts are not drawn separately).
+// Stand-in for Cocos2D's CCControl (GUI extensions): a touchable control with a state, targets for its events, and one "control <Type> <title> [image]" line when drawn (its own parts are not drawn separately).
 using System;
 using System.Collections.Generic;
 
@@ -101,10 +101,13 @@ namespace Cocos2D
 		/// <summary>The text shown after the control's type name in the frame line.</summary>
 		protected virtual string FrameTitle { get { return ""; } }
 
+		/// <summary>The control's image (a button's background), printed after the title when there is one.</summary>
+		protected virtual string FrameImage { get { return null; } }
+
 		public override void Visit()
 		{
 			if (!Visible) return;
-			CCDrawManager.Record("control " + GetType().Name + " " + CCDrawManager.Quote(FrameTitle), WorldBox());
+			CCDrawManager.Record("control " + GetType().Name + " " + CCDrawManager.Quote(FrameTitle) + (FrameImage != null ? " " + FrameImage : ""), WorldBox());
 			foreach (var c in Children.ToArray())
 				if (!Parts.Contains(c)) c.Visit();
 		}

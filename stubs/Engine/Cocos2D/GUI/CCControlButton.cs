@@ -110,6 +110,15 @@ namespace Cocos2D
 			}
 		}
 
+		protected override string FrameImage
+		{
+			get
+			{
+				var bg = BackgroundSprite as CCScale9Sprite;
+				return bg != null ? bg.TextureFile : null;
+			}
+		}
+
 		public override bool TouchBegan(CCTouch touch)
 		{
 			if (!AcceptsTouch(touch)) return false;

@@ -53,6 +53,11 @@ namespace Cocos2D
 
 		public void ReloadData()
 		{
+			lock (Microsoft.Xna.Framework.Game.FrameLock) ReloadDataLocked();
+		}
+
+		void ReloadDataLocked()
+		{
 			foreach (var cell in new List<CCTableViewCell>(used.Values)) Recycle(cell);
 			int n = DataSource.NumberOfCellsInTableView(this);
 			tops = new float[n + 1];

@@ -1,4 +1,4 @@
-// Stand-in for XNA's Guide on-screen keyboard: BeginShowKeyboardInput opens a prompt that the host answers (Guide.AnswerKeyboardInput); the callback then runs on the game thread at the next frame.
+// Stand-in for XNA's Guide on-screen keyboard: BeginShowKeyboardInput opens a prompt that the host answers (Guide.AnswerKeyboardInput); the callback then runs off the game thread, as in XNA.
 using System;
 using System.Threading;
 
@@ -34,7 +34,7 @@ namespace Microsoft.Xna.Framework.GamerServices
 		/// <summary>Host: the open prompt's title (null when none).</summary>
 		public static string KeyboardInputTitle { get { return open == null ? null : open.Title; } }
 
-		/// <summary>Host: answers the open prompt with text (null = cancelled); the game's callback runs on the game thread at the next frame.</summary>
+		/// <summary>Host: answers the open prompt with text (null = cancelled); the game's callback runs off the game thread, as XNA's does.</summary>
 		public static void AnswerKeyboardInput(string text)
 		{
 			var r = open;
@@ -43,8 +43,7 @@ namespace Microsoft.Xna.Framework.GamerServices
 			r.Text = text;
 			r.IsCompleted = true;
 			if (r.Callback == null) return;
-			var ctx = GameSynchronizationContext.Current;
-			if (ctx != null) ctx.Post(_ => r.Callback(r), null); else r.Callback(r);
+			System.Threading.ThreadPool.QueueUserWorkItem(_ => r.Callback(r));
 		}
 	}
 }
