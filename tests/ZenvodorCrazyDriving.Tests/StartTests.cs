@@ -7,15 +7,20 @@ namespace ZenvodorCrazyDriving.Tests
         [Fact]
         public void TheAppStartsOnTheMainMenuAndBackAskedTwiceExits()
         {
-            var run = AppRun.Start("wait 10\nscreen\n" + AppRun.ToMainMenu + "screen\nback\nwait 20\nscreen\nback\nwait 30");
+            using (var app = App.Start(toMainMenu: false))
+            {
+                Assert.Contains("sprite backgrounds/bg_loading", app.Run("wait 1"));
+                app.Run("wait 90");
+                app.DismissHelp();
+                string menu = app.Tap("controls/btn_cancel");
+                Assert.Contains("control CDControlButton \"Race\"", menu);
+                Assert.Contains("control CDControlButton \"Garage\"", menu);
+                Assert.Contains("control CDControlButton \"Car dealer\"", menu);
 
-            Assert.Contains("sprite backgrounds/bg_loading", run.Screen(0));
-            string menu = run.Screen(1);
-            Assert.Contains("control CDControlButton \"Race\"", menu);
-            Assert.Contains("control CDControlButton \"Garage\"", menu);
-            Assert.Contains("control CDControlButton \"Car dealer\"", menu);
-            Assert.Contains("label \"Do you want to quit?\"", run.Screen(2));
-            Assert.Contains("exited", run.Output);
+                Assert.Contains("label \"Do you want to quit?\"", app.Run("back\nwait 20"));
+                app.Send("back\nwait 30");
+                Assert.Contains("exited", app.Quit());
+            }
         }
     }
 }
