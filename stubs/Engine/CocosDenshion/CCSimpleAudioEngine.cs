@@ -1,4 +1,4 @@
-// Stand-in for CocosDenshion's CCSimpleAudioEngine: plays nothing; keeps the background music state and records what would play (Played).
+// Stand-in for CocosDenshion's CCSimpleAudioEngine: plays nothing; keeps the background music state and records what would play (Played), printing "audio: ..." lines.
 using System.Collections.Generic;
 
 namespace CocosDenshion
@@ -20,7 +20,7 @@ namespace CocosDenshion
 
 		bool musicPlaying, musicPaused;
 
-		void Record(string what) { lock (played) played.Add(what); }
+		void Record(string what) { lock (played) played.Add(what); System.Console.WriteLine("audio: " + what); }
 
 		public void PreloadEffect(string file) { }
 
@@ -46,7 +46,7 @@ namespace CocosDenshion
 			musicPaused = false;
 		}
 
-		public void StopBackgroundMusic() { musicPlaying = musicPaused = false; }
+		public void StopBackgroundMusic() { musicPlaying = musicPaused = false; System.Console.WriteLine("audio: music stopped"); }
 
 		public void PauseBackgroundMusic()
 		{
