@@ -61,7 +61,6 @@ namespace AndroidHost
                         else Console.WriteLine("no keyboard prompt is open");
                         break;
                     case "push": Android.App.Host.Push(rest); Frames(game, 1); break;
-                    case "pay": Android.Billing.InAppBilling.MarkNextPurchasePaid(rest); break;   // the tester pays the next purchase of a product
                     case "screen":
                         Console.WriteLine("--- screen ---");
                         foreach (string s in CCDrawManager.LastFrame) Console.WriteLine(s);

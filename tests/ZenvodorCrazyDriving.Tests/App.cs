@@ -26,11 +26,12 @@ namespace ZenvodorCrazyDriving.Tests
 
         public string DataDir { get; private set; }
 
-        App(string dataDir, string server, string device)
+        App(string dataDir, string server, string device, string paid)
         {
             DataDir = dataDir ?? Path.Combine(Path.GetTempPath(), "cdapp-" + Guid.NewGuid().ToString("N"));
-            string host = Path.Combine(AppContext.BaseDirectory, "AndroidHost.dll");
-            var psi = new ProcessStartInfo("dotnet", "\"" + host + "\" --data \"" + DataDir + "\"" + (device != null ? " --device " + device : ""))
+            // The host example, or with paid this test assembly's launcher, which marks that product's next purchase paid first.
+            string host = Path.Combine(AppContext.BaseDirectory, paid != null ? "ZenvodorCrazyDriving.Tests.dll" : "AndroidHost.dll");
+            var psi = new ProcessStartInfo("dotnet", "\"" + host + "\" --data \"" + DataDir + "\"" + (device != null ? " --device " + device : "") + (paid != null ? " --paid " + paid : ""))
             {
                 RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false,
                 WorkingDirectory = AppContext.BaseDirectory
@@ -43,10 +44,11 @@ namespace ZenvodorCrazyDriving.Tests
             process.BeginErrorReadLine();
         }
 
-        /// <summary>Starts the app; with toMainMenu, waits for the main menu and dismisses its help lady and review prompt.</summary>
-        public static App Start(string dataDir = null, string server = null, string device = null, bool toMainMenu = true)
+        /// <summary>Starts the app; with toMainMenu, waits for the main menu and dismisses its help lady and review prompt.
+        /// paid: a store product whose next purchase the billing stand-in answers paid (a test's own call).</summary>
+        public static App Start(string dataDir = null, string server = null, string device = null, bool toMainMenu = true, string paid = null)
         {
-            var app = new App(dataDir, server, device);
+            var app = new App(dataDir, server, device, paid);
             if (toMainMenu)
             {
                 app.Run("wait 90");

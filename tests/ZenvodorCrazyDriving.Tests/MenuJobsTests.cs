@@ -94,12 +94,11 @@ namespace ZenvodorCrazyDriving.Tests
         public void SwipeStatsAndPictureOfOwnedCarsAndTheChoiceIsKept()
         {
             string data;
-            using (var app = App.Start(server: server.Url))
+            using (var app = App.Start(server: server.Url, paid: "ctr_gld_010"))
             {
                 app.Tap("Car dealer", 40);
                 app.DismissHelp();
                 app.Tap("controls/coin_box", 60);                 // the store: a paid purchase of 20000 gold
-                app.Run("pay ctr_gld_010");
                 app.Tap("iap/CTRGLD010", 60);
                 app.Tap("controls/btn_confirm");
                 app.Run("back\nwait 40");

@@ -1,0 +1,23 @@
+using System.Collections.Generic;
+
+namespace ZenvodorCrazyDriving.Tests
+{
+    /// <summary>
+    /// Test-only start of the app: the test's own call marks one store product's next purchase paid, then the host
+    /// example runs as usual (App.Start with paid). Nothing else can reach the billing stand-in's paid answer.
+    /// </summary>
+    public static class PaidPurchaseLauncher
+    {
+        public static int Main(string[] args)
+        {
+            var rest = new List<string>(args);
+            int i = rest.IndexOf("--paid");
+            if (i >= 0)
+            {
+                Android.Billing.InAppBilling.MarkNextPurchasePaid(rest[i + 1]);
+                rest.RemoveRange(i, 2);
+            }
+            return AndroidHost.Program.Main(rest.ToArray());
+        }
+    }
+}
