@@ -58,7 +58,8 @@ namespace GameServer
         readonly Dictionary<string, Player> players = new Dictionary<string, Player>();
         readonly List<Challenge> challenges = new List<Challenge>();
         readonly List<Tournament> tournaments = new List<Tournament>();
-        readonly List<string> challengeTypes = new List<string>(), receipts = new List<string>();
+        readonly List<string> challengeTypes = new List<string>(), receipts = new List<string>(), received = new List<string>();
+        readonly Dictionary<string, string> dataTransfers = new Dictionary<string, string>();
         int infoNum, nextId = 1000;
         string infoText = "";
         HttpListener listener;
@@ -81,7 +82,7 @@ namespace GameServer
             listener.Close();
         }
 
-        // Seed lines: "CHT <priceType> <price> <winner>", "IMSG <num> <text>",
+        // Seed lines: "CHT <priceType> <price> <winner>", "IMSG <num> <text>", "DTT <deviceId> <code> [B]",
         // "TMT <id> <raceType> <stageCode> <class> <level> <priceType> <goldPrice> <pointsPrice> <limitSecs> <expireHours> <gold>/<points>...".
         void LoadSeed(string path)
         {
@@ -98,6 +99,8 @@ namespace GameServer
                     infoNum = int.Parse(f[1]);
                     infoText = line.Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries)[2];
                 }
+                else if (f[0] == "DTT")
+                    dataTransfers[f[1]] = string.Join(Sep, f.Skip(2));
                 else if (f[0] == "TMT")
                 {
                     var t = new Tournament { Id = f[1], RaceType = f[2], StageCode = f[3], AllowedClass = f[4], AllowedLevel = int.Parse(f[5]), PriceType = f[6],
@@ -108,6 +111,13 @@ namespace GameServer
                     tournaments.Add(t);
                 }
             }
+        }
+
+        /// <summary>The requests received so far, each as "page a=1&amp;b=2..." with its decoded parameters.</summary>
+        public string[] Received()
+        {
+            lock (received)
+                return received.ToArray();
         }
 
         void Loop()
@@ -137,6 +147,8 @@ namespace GameServer
                 using (var reader = new StreamReader(req.InputStream, Encoding.UTF8))
                     Parse(reader.ReadToEnd(), p);
             string page = req.Url.Segments.Last();
+            lock (received)
+                received.Add(page + " " + string.Join("&", p.Select(x => x.Key + "=" + x.Value)));
             string reply = Handle(page, p);
             Console.WriteLine(req.HttpMethod + " " + page + " u=" + Get(p, "u") + " -> " + (reply == null ? "404" : reply.Length > 80 ? reply.Substring(0, 80) + "..." : reply));
 
@@ -358,6 +370,8 @@ namespace GameServer
                 rows.Add("CHT" + Sep + string.Join(Sep, challengeTypes));
             if (infoNum > Int(p, "c"))
                 rows.Add(J("IMSG", infoNum, infoText));
+            if (dataTransfers.ContainsKey(Get(p, "z")))
+                rows.Add(J("DTT", dataTransfers[p["z"]]));
             return string.Join(Line, rows);
         }
 

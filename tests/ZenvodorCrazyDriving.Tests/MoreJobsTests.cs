@@ -1,0 +1,201 @@
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace ZenvodorCrazyDriving.Tests
+{
+    static class MoreJobs
+    {
+        /// <summary>From the main menu into the race menu (which logs in).</summary>
+        public static string RaceMenu(this App app)
+        {
+            app.Tap("\"Race\"", 60);
+            return app.DismissHelp();
+        }
+
+        /// <summary>The gold shown in the title bar: the label after the gold box.</summary>
+        public static string Gold(this App app)
+        {
+            var lines = app.Screen.Split('\n').ToList();
+            return lines[lines.FindIndex(l => l.Contains("controls/coin_box")) + 1];
+        }
+
+        /// <summary>The requests the server received for a page, whose parameters hold the given text.</summary>
+        public static int Count(this GameServer.StandInServer server, string page, string param = "")
+        {
+            return server.Received().Count(r => r.StartsWith(page + " ") && r.Contains(param));
+        }
+    }
+
+    public class TournamentJobTests : IClassFixture<ServerFixture>
+    {
+        readonly ServerFixture fixture;
+        public TournamentJobTests(ServerFixture fixture) { this.fixture = fixture; }
+
+        [Fact]
+        public void AnOpenTournamentIsJoinedRacedAndSubmittedAndItsHistoryShowsTheWinnersCar()
+        {
+            using (var app = App.Start(server: fixture.Url))
+            {
+                string name = Regex.Match(app.RaceMenu(), "label \"(Player\\d+)\"").Groups[1].Value;
+                app.Tap("\"Tournaments\"", 30);
+                app.Tap("\"Open\"", 60);
+                string list = app.DismissHelp();
+                Assert.Contains("control CDControlButton \"Free\"", list);      // the seed's free tournament, listed first
+                Assert.Contains("label \"+300\"", list);
+                app.Tap("\"Free\"", 30);
+                Assert.Contains("You joined the tournament!", app.Tap("controls/btn_confirm", 40));
+                app.Tap("controls/btn_confirm", 60);
+                app.DismissHelp();
+                app.Tap("\"Start\"", 90);
+                app.Run("tap 400 240\nwait 100\ntap 600 100 300");          // start, then nitro
+                for (int i = 0; i < 20 && !app.Has("Race result"); i++)
+                    app.Run("tap 600 300 300");                             // gas to the finish
+                Assert.Contains("Final time", app.Screen);
+                Assert.Contains("Result sent!", app.Tap("controls/btn_confirm", 40));
+                Assert.Equal(1, fixture.Server.Count("tournaments_submit_result.php", "&a=3&b="));
+
+                app.Tap("controls/btn_confirm", 60);
+                app.Tap("\"History\"", 60);
+                string history = app.DismissHelp();
+                Assert.Contains("sprite prize1", history);
+                Assert.Contains("label \"" + name + "\"", history);
+                Assert.Matches("label \"\\d+:\\d\\d\\.\\d{3}\"", history);           // the winner's time
+                string detail = app.Tap("controls/value_slider_invisible", 60);
+                Assert.Contains("sprite controls/device_android", detail);
+                Assert.Contains("sprite body_front", detail);                 // the winner's car
+            }
+        }
+    }
+
+    public class AdsJobTests : IClassFixture<ServerFixture>
+    {
+        readonly ServerFixture fixture;
+        public AdsJobTests(ServerFixture fixture) { this.fixture = fixture; }
+
+        [Fact]
+        public void TheBannerShowsInMenusAndHidesDuringARace()
+        {
+            using (var app = App.Start(server: fixture.Url))
+            {
+                Assert.Contains("ads: banner crazydriving-banner shown", app.Output);
+                app.RaceMenu();
+                app.Tap("\"Single player\"", 60);
+                app.DismissHelp();
+                app.Tap("label \"1\"", 40);
+                app.Tap("controls/btn_play", 60);
+                app.DismissHelp();
+                app.Tap("\"Start\"", 60);
+                Assert.Contains("analytics: view GameScene", app.Output);
+                Assert.True(app.Output.LastIndexOf("banner crazydriving-banner hidden") > app.Output.LastIndexOf("banner crazydriving-banner shown"));
+                app.Run("tap 400 240\nwait 60\nback\nwait 20");
+                app.Tap("controls/btn_cancel", 60);                          // pause dialog: exit
+                Assert.True(app.Output.LastIndexOf("banner crazydriving-banner shown") > app.Output.LastIndexOf("banner crazydriving-banner hidden"));
+            }
+        }
+    }
+
+    public class MoreJobsTests : IClassFixture<ServerFixture>
+    {
+        readonly ServerFixture fixture;
+        public MoreJobsTests(ServerFixture fixture) { this.fixture = fixture; }
+
+        [Fact]
+        public void TheLadderListsThePlayersAndShowsARivalsDetails()
+        {
+            string rival;
+            using (var other = App.Start(server: fixture.Url, device: "ladder-rival"))
+                rival = Regex.Match(other.RaceMenu(), "label \"(Player\\d+)\"").Groups[1].Value;
+            using (var app = App.Start(server: fixture.Url, device: "ladder-me"))
+            {
+                app.RaceMenu();
+                app.Tap("\"Rankings\"", 60);
+                string ladder = app.DismissHelp();
+                Assert.Contains("label \"Points\"", ladder);
+                string row = ladder.Split('\n').First(l => l.Contains("label \"" + rival + "\""));
+                float y = App.Box(row)[1];
+                string button = ladder.Split('\n').First(l => l.Contains("controls/btn_player") && App.Box(l)[1] == y);
+                float[] b = App.Box(button);
+                string detail = app.Run("tap " + (b[0] + b[2] / 2) + " " + (b[1] + b[3] / 2) + "\nwait 60");
+                Assert.Contains("sprite controls/device_android", detail);
+                Assert.Equal(2, detail.Split('\n').Count(l => l.Contains("label \"" + rival + "\"")));    // its row and the dialog
+                Assert.Equal(1, fixture.Server.Count("player_details.php", "&a=" + rival));
+            }
+        }
+
+        [Fact]
+        public void ADataTransferSavesTheStatsInAPicturePostsThemAndBlocksOnlinePlay()
+        {
+            using (var app = App.Start(server: fixture.Url, device: "transfer-device"))    // the seed's DTT device: both copies, blocked
+            {
+                string menu = app.RaceMenu();
+                Assert.Contains("control CDControlButton \"Challenges\" controls/std_button_disabled", menu);
+                Assert.Contains("label \"Please update the app\\nto keep playing online.\"", menu);
+                byte[] picture = File.ReadAllBytes(app.File("Pictures", "tuningcars_transfer_item.jpg"));
+                Assert.Equal(new byte[] { 0xFF, 0xD8 }, picture.Take(2));
+                Assert.Equal(1, fixture.Server.Count("player_store_data_transfer.php", "<DataTransferItem"));
+
+                app.Tap("controls/btn_confirm", 20);
+                Assert.Contains("intent: android.intent.action.VIEW market://details?id=00000000-0000-0000-0000-000000000000", app.Output);
+            }
+        }
+
+        [Fact]
+        public void OnlyAPaidPurchaseCreditsItsGoldOnceAndRemovingAdsLasts()
+        {
+            string data;
+            using (var app = App.Start(server: fixture.Url, device: "buyer"))
+            {
+                data = app.DataDir;
+                app.RaceMenu();
+                app.Tap("controls/coin_box", 60);
+                Assert.Contains("label \"$2.99\"", app.DismissHelp());
+                Assert.Contains("billing: product ctr_gld_004 \"20000 Gold (Racing Game)\" $2.99", app.Output);
+
+                app.Tap("label \"20000 Gold\"", 40);
+                Assert.Contains("billing: purchase ctr_gld_004 cancelled", app.Output);
+                Assert.Contains("label \"0\"", app.Gold());
+
+                File.WriteAllLines(Path.Combine(data, "billing-paid-by-test"), new[] { "ctr_gld_004", "ctr_ads_001" });
+                Assert.Contains("Purchase complete.", app.Tap("label \"20000 Gold\"", 40));
+                Assert.Contains("label \"20000\"", app.Gold());
+                Assert.Equal(1, fixture.Server.Count("iap_submit_receipt.php", "&a=ctr_gld_004&b=20000 Gold (Racing Game)&c=$2.99&d=receipt-ctr_gld_004-"));
+                app.Tap("controls/btn_confirm", 20);
+                app.Tap("label \"20000 Gold\"", 40);                          // paid once only
+                Assert.Contains("label \"20000\"", app.Gold());
+
+                app.Run("drag 400 100 400 400\nwait 30");
+                app.Tap("label \"Remove Ads\"", 40);
+                Assert.Contains("ads: banner crazydriving-banner removed", app.Output);
+            }
+            using (var again = App.Start(data, fixture.Url, "buyer"))
+            {
+                again.RaceMenu();
+                Assert.DoesNotContain("ads: banner", again.Output);
+                Assert.Contains("label \"20000\"", again.Gold());
+            }
+        }
+
+        [Fact]
+        public void APushShowsANotificationAndAToastAndAsksForANewLogin()
+        {
+            using (var app = App.Start(server: fixture.Url, device: "push-device"))
+            {
+                app.RaceMenu();
+                Assert.Equal(1, fixture.Server.Count("player_login.php", "&a=1&b=reg-421687530955-push-device&"));
+                int logins = fixture.Server.Count("player_login.php");
+                app.Tap("\"Rankings\"", 60);
+                app.DismissHelp();
+                app.Run("back\nwait 60");
+                Assert.Equal(logins, fixture.Server.Count("player_login.php"));     // no push, no new login
+
+                Assert.Contains("label \"Your results are in\"", app.Run("push Your results are in\nwait 10"));
+                Assert.Contains("notification 1: Tuning Cars Racing: Your results are in", app.Output);
+                app.Tap("\"Rankings\"", 60);
+                app.Run("back\nwait 60");
+                Assert.Equal(logins + 1, fixture.Server.Count("player_login.php"));
+            }
+        }
+    }
+}
