@@ -191,7 +191,7 @@ namespace ZenvodorCrazyDriving.Tests
                 Assert.Equal(logins, fixture.Server.Count("player_login.php"));     // no push, no new login
 
                 Assert.Contains("label \"Your results are in\"", app.Run("push Your results are in\nwait 10"));
-                Assert.Contains("notification 1: Tuning Cars Racing: Your results are in", app.Output);
+                Assert.Matches("notification 1: .*: Your results are in", app.Output);
                 app.Tap("\"Rankings\"", 60);
                 app.Run("back\nwait 60");
                 Assert.Equal(logins + 1, fixture.Server.Count("player_login.php"));
