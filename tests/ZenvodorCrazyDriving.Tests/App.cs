@@ -45,7 +45,7 @@ namespace ZenvodorCrazyDriving.Tests
         }
 
         /// <summary>Starts the app; with toMainMenu, waits for the main menu and dismisses its help lady and review prompt.
-        /// paid: a store product whose next purchase the billing stand-in answers paid (a test's own call).</summary>
+        /// paid: store products (comma-separated) whose next purchase the billing stand-in answers paid (a test's own call).</summary>
         public static App Start(string dataDir = null, string server = null, string device = null, bool toMainMenu = true, string paid = null)
         {
             var app = new App(dataDir, server, device, paid);

@@ -156,8 +156,11 @@ namespace ZenvodorCrazyDriving.Tests
                 app.Tap("label \"20000 Gold\"", 40);
                 Assert.Contains("billing: purchase ctr_gld_004 cancelled", app.Output);
                 Assert.Contains("label \"0\"", app.Gold());
-
-                File.WriteAllLines(Path.Combine(data, "billing-paid-by-test"), new[] { "ctr_gld_004", "ctr_ads_001" });
+            }
+            using (var app = App.Start(data, fixture.Url, "buyer", paid: "ctr_gld_004,ctr_ads_001"))
+            {
+                app.RaceMenu();
+                app.Tap("controls/coin_box", 60);
                 Assert.Contains("Purchase complete.", app.Tap("label \"20000 Gold\"", 40));
                 Assert.Contains("label \"20000\"", app.Gold());
                 Assert.Equal(1, fixture.Server.Count("iap_submit_receipt.php", "&a=ctr_gld_004&b=20000 Gold (Racing Game)&c=$2.99&d=receipt-ctr_gld_004-"));

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 namespace ZenvodorCrazyDriving.Tests
 {
     /// <summary>
-    /// Test-only start of the app: the test's own call marks one store product's next purchase paid, then the host
+    /// Test-only start of the app: the test's own call marks the next purchase of each given store product paid, then the host
     /// example runs as usual (App.Start with paid). Nothing else can reach the billing stand-in's paid answer.
     /// </summary>
     public static class PaidPurchaseLauncher
@@ -14,7 +14,8 @@ namespace ZenvodorCrazyDriving.Tests
             int i = rest.IndexOf("--paid");
             if (i >= 0)
             {
-                Android.Billing.InAppBilling.MarkNextPurchasePaid(rest[i + 1]);
+                foreach (string product in rest[i + 1].Split(','))
+                    Android.Billing.InAppBilling.MarkNextPurchasePaid(product);
                 rest.RemoveRange(i, 2);
             }
             return AndroidHost.Program.Main(rest.ToArray());

@@ -1,8 +1,6 @@
 // Stand-in for the store's in-app billing: lists products from billing-catalogue.txt (beside the app), answers every
-// purchase unpaid (cancelled) unless a test marked it paid, and reports the app licence as a free app's (no trial).
-// TEST ONLY: a test, which runs the app in another process, marks a purchase paid by writing the product id as a line
-// of the file "billing-paid-by-test" in the app's data folder (the host's --data); each line pays one purchase of that
-// product and is then taken out. Nothing in the game or its settings writes that file.
+// purchase unpaid (cancelled) unless a test's own call marked it paid (MarkNextPurchasePaid), and reports the app licence
+// as a free app's (no trial).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -36,17 +34,23 @@ namespace Android.Billing
 			return list;
 		}
 
+		static readonly Dictionary<string, string> paidNext = new Dictionary<string, string>();
+
 		/// <summary>Returns the receipt of a paid purchase, or null when it was not paid (cancelled).</summary>
 		public static string Purchase(string productId)
 		{
-			string receipt = null, paidFile = Path.Combine(Android.App.Host.DataDir, "billing-paid-by-test");
-			var paid = File.Exists(paidFile) ? File.ReadAllLines(paidFile).ToList() : new List<string>();
-			if (paid.Remove(productId))
-			{
-				File.WriteAllLines(paidFile, paid);
-				receipt = "receipt-" + productId + "-" + Guid.NewGuid().ToString("N");
-			}
+			string receipt;
+			if (paidNext.TryGetValue(productId, out receipt))
+				paidNext.Remove(productId);
 			Console.WriteLine("billing: purchase " + productId + (receipt != null ? " paid" : " cancelled"));
+			return receipt;
+		}
+
+		/// <summary>For tests only: the next purchase of the product is paid. Returns its receipt.</summary>
+		public static string MarkNextPurchasePaid(string productId)
+		{
+			string receipt = "receipt-" + productId + "-" + Guid.NewGuid().ToString("N");
+			paidNext[productId] = receipt;
 			return receipt;
 		}
 	}
