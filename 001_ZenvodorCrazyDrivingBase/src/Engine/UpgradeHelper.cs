@@ -336,15 +336,15 @@ namespace Zenvodor.CrazyDrivingBase.Engine
                 // Fractions are shown as percentages, so 0.15 shows as "+15%".
                 if (upgrade.MaxSpeedBonusPct != 0f)
                 {
-                    upgrade.Description = CDRes.upgrades_bonus_max_speed + " +" + (upgrade.MaxSpeedBonusPct * 100f) + "%";
+                    upgrade.Description = CDRes.upgrades_bonus_max_speed + " +" + (upgrade.MaxSpeedBonusPct * 100f).ToString("G7") + "%";
                 }
                 else if (upgrade.TorqueBonusPct != 0f)
                 {
-                    upgrade.Description = CDRes.upgrades_bonus_acceleration + " +" + (upgrade.TorqueBonusPct * 100f) + "%";
+                    upgrade.Description = CDRes.upgrades_bonus_acceleration + " +" + (upgrade.TorqueBonusPct * 100f).ToString("G7") + "%";
                 }
                 else if (upgrade.NosBonusPct != 0f)
                 {
-                    upgrade.Description = CDRes.upgrades_bonus_nos + " +" + (upgrade.NosBonusPct * 100f) + "%";
+                    upgrade.Description = CDRes.upgrades_bonus_nos + " +" + (upgrade.NosBonusPct * 100f).ToString("G7") + "%";
                 }
                 else if (upgrade.RecoverBonus != 0)
                 {
@@ -354,7 +354,7 @@ namespace Zenvodor.CrazyDrivingBase.Engine
                 }
                 else if (upgrade.AirTorqueBonusPct != 0f)
                 {
-                    upgrade.Description = CDRes.upgrades_bonus_air_torque + " +" + (upgrade.AirTorqueBonusPct * 100f) + "%";
+                    upgrade.Description = CDRes.upgrades_bonus_air_torque + " +" + (upgrade.AirTorqueBonusPct * 100f).ToString("G7") + "%";
                 }
             }
         }

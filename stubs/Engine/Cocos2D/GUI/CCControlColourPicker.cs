@@ -1,4 +1,4 @@
-// Stand-in for Cocos2D's CCControlColourPicker (GUI extensions): a colour wheel of fixed size; SetColor sets Color, and a touch picks hue (angle) and saturation (distance from the centre) and sends ValueChanged.
+// Stand-in for Cocos2D's CCControlColourPicker (GUI extensions): a colour wheel of fixed size; SetColor sets Color, and a touch picks hue (angle) and saturation (distance from the centre) and sends ValueChanged; the renderer shows its colour as #rrggbb.
 using System;
 
 namespace Cocos2D
@@ -13,6 +13,8 @@ namespace Cocos2D
 		public override CCColor3B Color { get; set; }
 
 		public void SetColor(CCColor3B color) { Color = color; }
+
+		protected override string FrameTitle { get { return "#" + Color.R.ToString("x2") + Color.G.ToString("x2") + Color.B.ToString("x2"); } }
 
 		void Pick(CCTouch touch)
 		{
@@ -35,7 +37,8 @@ namespace Cocos2D
 
 		public override bool TouchBegan(CCTouch touch)
 		{
-			if (!AcceptsTouch(touch)) return false;
+			var p = ConvertTouchToNodeSpace(touch) - ContentSize.Center;
+			if (!AcceptsTouch(touch) || p.X * p.X + p.Y * p.Y > ContentSize.Width * ContentSize.Width / 4) return false;     // only the wheel takes a touch
 			Pick(touch);
 			return true;
 		}
