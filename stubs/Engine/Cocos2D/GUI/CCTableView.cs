@@ -38,7 +38,6 @@ namespace Cocos2D
 		readonly Dictionary<int, CCTableViewCell> used = new Dictionary<int, CCTableViewCell>();
 		readonly Queue<CCTableViewCell> freed = new Queue<CCTableViewCell>();
 		float[] tops = new float[0];
-		bool offsetSet;
 		CCTableViewCell touchedCell;
 
 		public CCTableView(ICCTableViewDataSource dataSource, CCSize viewSize) : base(viewSize)
@@ -63,9 +62,7 @@ namespace Cocos2D
 			tops = new float[n + 1];
 			for (int i = 0; i < n; i++) tops[i + 1] = tops[i] + DataSource.TableCellSizeForIndex(this, i).Height;
 			Container.ContentSize = new CCSize(ViewSize.Width, tops[n]);
-			float offset = offsetSet ? ContentOffset.Y : ViewSize.Height - tops[n];
-			offsetSet = true;
-			ContentOffset = new CCPoint(0, offset);
+			ContentOffset = new CCPoint(0, ViewSize.Height - tops[n]);     // as in Cocos2D, a reload shows the list from its top
 		}
 
 		public CCTableViewCell DequeueCell() { return freed.Count > 0 ? freed.Dequeue() : null; }
