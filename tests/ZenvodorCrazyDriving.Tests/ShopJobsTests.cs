@@ -1,7 +1,6 @@
 using System;
 using System.Globalization;
 using System.Linq;
-using System.Net.Http;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -10,39 +9,32 @@ namespace ZenvodorCrazyDriving.Tests
     /// <summary>Steps the shop tests share.</summary>
     static class Shop
     {
-        static readonly HttpClient http = new HttpClient();
-
-        /// <summary>
-        /// A new player starts with no gold. This one gets it the way the game pays online: the app's first login
-        /// registers it; a second device (this test, through the server's own pages) puts a challenge between that
-        /// player and a rival, whose worse result closes it, so the server owes the app's player the prize as a CAM
-        /// record, which the app's next login credits.
-        /// </summary>
-        public static App StartWithGold(ServerFixture server, int gold)
+        /// <summary>A new player starts with no gold: this one buys 20000 in the store, a purchase the test's own call marks paid.</summary>
+        public static App StartWithGold(ServerFixture server)
         {
-            var app = Start(null, server.Url);
-            app.Tap("\"Race\"", 60);
+            var app = Start(null, server.Url, "ctr_gld_010");
+            Tap(app, "\"Car dealer\"");
             app.DismissHelp();
-            string name = Regex.Match(Until(app, s => s.Contains("label \"Player")), "label \"(Player\\d+)\"").Groups[1].Value;
-            string rival = Get(server, "player_create.php?n=Rival");
-            string me = (int.Parse(rival) - 1).ToString();        // the server numbers players in turn
-            Assert.Contains("#" + name + "#", Get(server, "player_login.php?u=" + me));
-            string[] c = Get(server, "challenges_create.php?u=" + me + "&a=sp&b=day-forest&c=g&d=0&e=" + gold + "&f=0&g=0&h=170").Split('#');
-            string[] j = Get(server, "challenges_join.php?u=" + rival + "&a=" + c[0]).Split('#');
-            Get(server, "challenges_submit_result.php?u=" + rival + "&a=" + c[0] + "&b=" + j[1] + "&c=200000");
-            Assert.Equal("6", Get(server, "challenges_submit_result.php?u=" + me + "&a=" + c[0] + "&b=" + c[1] + "&c=100000"));
-            app.Run("back\nwait 60");
-            app.Tap("\"Race\"");
-            Until(app, s => s.Contains("label \"" + gold + "\""));        // the next login's credit
-            app.Run("back\nwait 60");
+            ToStoreAndBuy(app);
+            app.Tap("controls/btn_home", 40);
             return app;
+        }
+
+        /// <summary>From a title bar: the store, 20000 gold bought, back.</summary>
+        public static void ToStoreAndBuy(App app)
+        {
+            app.Tap("controls/coin_box", 60);
+            app.DismissHelp();
+            app.Tap("iap/CTRGLD010", 60);
+            app.Tap("controls/btn_confirm");
+            app.Run("back\nwait 40");
         }
 
         /// <summary>Starts the app and brings it to the main menu at rest, answering its help lady and its review prompt (no)
         /// on the way, however long the loading takes.</summary>
-        public static App Start(string dataDir, string server)
+        public static App Start(string dataDir, string server, string paid = null)
         {
-            var app = App.Start(dataDir, server, toMainMenu: false);
+            var app = App.Start(dataDir, server, toMainMenu: false, paid: paid);
             Until(app, s =>
             {
                 if (s.Contains("controls/help_lady")) app.Run("tap 400 240\nwait 20");
@@ -64,7 +56,6 @@ namespace ZenvodorCrazyDriving.Tests
             throw new TimeoutException(app.Screen);
         }
 
-        static string Get(ServerFixture server, string page) { return http.GetStringAsync(server.Url + page).Result; }
 
         /// <summary>The lines of the last screen holding text and lying on the screen (not slid off to the side).</summary>
         public static string[] OnScreen(App app, string text)
@@ -135,27 +126,31 @@ namespace ZenvodorCrazyDriving.Tests
         public void A_car_bought_for_gold_is_owned_and_selected_and_without_enough_gold_the_store_is_offered()
         {
             string data;
-            using (var app = Shop.StartWithGold(server, 1000))
+            using (var app = Shop.Start(null, server.Url, "ctr_gld_010"))
             {
                 data = app.DataDir;
                 app.Tap("\"Car dealer\"", 40);
                 Assert.Contains("label \"Jessica\"", app.DismissHelp());
+                Assert.Contains("label \"Not enough gold.\"", app.Tap("controls/btn_buy"));
+                Assert.Contains("label \"20000 Gold\"", app.Tap("controls/btn_confirm", 40));      // the store
+                app.DismissHelp();
+                app.Tap("iap/CTRGLD010", 60);
+                app.Tap("controls/btn_confirm");
+                app.Run("back\nwait 40");
+
                 string confirm = app.Tap("controls/btn_buy");
                 Assert.Contains("label \"Buy Jessica\"", confirm);
                 Assert.Contains("label \"for $750?\"", confirm);
                 string dealer = app.Tap("controls/btn_confirm", 30);
-                Assert.Contains("label \"250\"", dealer);              // the title bar's gold
+                Assert.Contains("label \"19250\"", dealer);            // the title bar's gold
                 Assert.DoesNotContain("label \"Jessica\"", dealer);    // no longer for sale: the next car shows
                 Assert.Contains("control CDControlButton \"1,000\" controls/btn_buy", dealer);
-
-                Assert.Contains("label \"Not enough gold.\"", app.Tap("controls/btn_buy"));
-                Assert.Contains("label \"20000 Gold\"", app.Tap("controls/btn_confirm", 40));      // the store
             }
             using (var app = Shop.Start(data, server.Url))
             {
                 Shop.ToGarage(app);
                 Assert.Contains("label \"Jessica\"", app.Screen);
-                Assert.Contains("label \"250\"", app.Screen);
+                Assert.Contains("label \"19250\"", app.Screen);
             }
         }
     }
@@ -215,14 +210,14 @@ namespace ZenvodorCrazyDriving.Tests
         [Fact]
         public void A_bought_vinyl_is_moved_rotated_zoomed_and_coloured_applied_at_most_ten_times_and_removed()
         {
-            using (var app = Shop.StartWithGold(server, 250))
+            using (var app = Shop.StartWithGold(server))
             {
                 Shop.ToGarage(app);
                 Shop.Tap(app, "\"Customize\"");
                 Shop.Tap(app, "\"Vinyls\"");
                 app.DismissHelp();
                 Assert.Contains("label \"for $250?\"", Shop.Tap(app, "controls/btn_buy_item", 30));
-                Assert.Contains("label \"0\" @ 7", Shop.Tap(app, "controls/btn_confirm"));     // the title bar's gold
+                Assert.Contains("label \"19750\"", Shop.Tap(app, "controls/btn_confirm"));     // the title bar's gold
                 Assert.Empty(Shop.OnCar(app, "sprite parts/dec-show-"));
 
                 Shop.Tap(app, "\"Apply\"");
@@ -280,7 +275,7 @@ namespace ZenvodorCrazyDriving.Tests
         [Fact]
         public void A_part_bought_is_applied_replaced_by_one_of_its_category_and_removed()
         {
-            using (var app = Shop.StartWithGold(server, 1000))
+            using (var app = Shop.StartWithGold(server))
             {
                 Shop.ToGarage(app);
                 Shop.Tap(app, "\"Parts\"");
@@ -290,7 +285,7 @@ namespace ZenvodorCrazyDriving.Tests
                 Assert.Empty(Shop.OnScreen(app, "controls/list_item_bg_locked"));
                 Assert.Contains("label \"for $200?\"", Shop.Tap(app, "control CDControlButton \"200\"", 30));
                 string shop = Shop.Tap(app, "controls/btn_confirm");
-                Assert.Contains("label \"800\"", shop);
+                Assert.Contains("label \"19800\"", shop);
                 Assert.Single(Shop.OnCar(app, "sprite parts/part-show-exa01"));
 
                 Shop.TapTop(app, "label \"Exhausts\"");
@@ -303,7 +298,7 @@ namespace ZenvodorCrazyDriving.Tests
                 Assert.Single(Shop.OnScreen(app, "\"Apply\""));            // the replaced one, still owned
                 Shop.Tap(app, "\"Remove\"");
                 Assert.Empty(Shop.OnCar(app, "sprite parts/part-show-exa"));
-                Assert.Contains("label \"300\"", app.Screen);
+                Assert.Contains("label \"19300\"", app.Screen);
             }
         }
     }
