@@ -153,9 +153,7 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Loading
 						else
 							CCTextureCache.SharedTextureCache.AddImage(assets[i]);
 						
-						// (i + 2) runs one step ahead; with 7 assets the first reports 28% and the
-						// last 128%, which the progress handler caps at 100.
-						worker.ReportProgress((int)(((i + 2) * 100f) / assets.Count));
+						worker.ReportProgress((int)(((i + 1) * 100f) / assets.Count));
 					}
 				}
 				catch

@@ -558,9 +558,7 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Vehicles
 			if (wheel.ContactList != null)
 			{
 				FarseerPhysics.Dynamics.Contacts.ContactEdge contactEdge = wheel.ContactList;
-				// The loop stops while Next is null, so the last edge in the list is never
-				// examined and a contact held only there still reads as flying.
-				while (contactEdge != null && contactEdge.Next != null)
+				while (contactEdge != null)
 				{
 					// Only fixtures whose first fixture is in Cat1 count as ground; contacts with
 					// anything else leave the body flying.

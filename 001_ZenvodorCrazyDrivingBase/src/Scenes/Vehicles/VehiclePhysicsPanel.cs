@@ -230,14 +230,14 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Vehicles
 			var r = -MathF.ConvertToDegrees (Body.Rotation);
 
 			float r1 = -MathF.ConvertToDegrees (RearWheel.Rotation);
-			float r2 = -MathF.ConvertToDegrees (RearWheel.Rotation);
+			float r2 = -MathF.ConvertToDegrees (FrontWheel.Rotation);
 
 			bodyPanel.Position = p;
 			bodyPanel.Rotation = r;
 			spriteWheelFront.Rotation = r2;
-			spriteRimFront.Rotation = r1;
+			spriteRimFront.Rotation = r2;
 			spriteWheelRear.Rotation = r1;
-			spriteRimRear.Rotation = r2;
+			spriteRimRear.Rotation = r1;
 
 			var wheelPositionRear = (new CCPoint (RearWheel.Position) * 32f - Position) / Scale;
 			spriteWheelRear.Position = wheelPositionRear;

@@ -421,8 +421,8 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Game.Items
 					
 					CCFiniteTimeAction waitBox2 = new CCDelayTime(1.8f);
 					CCFiniteTimeAction showBox2 = new CCShow();
-					CCFiniteTimeAction scaleBox21 = new CCScaleTo(0, box.Scale * 2.5f);
-					CCFiniteTimeAction scaleBox22 = new CCScaleTo(0.4f, box.Scale);
+					CCFiniteTimeAction scaleBox21 = new CCScaleTo(0, box2.Scale * 2.5f);
+					CCFiniteTimeAction scaleBox22 = new CCScaleTo(0.4f, box2.Scale);
 					CCCallFunc cmpBox = new CCCallFunc(ShowCoinsComplete);
 					CCAction seqBox2 = new CCSequence(new CCFiniteTimeAction[] { waitBox2, showBox2, scaleBox21, scaleBox22, cmpBox });
 					box2.RunAction(seqBox2);
@@ -472,9 +472,9 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Game.Items
 			// In time races the bonus is subtracted from the time. In other races it is added to
 			// the score.
 			if (CDGameContext.CurrentChallenge.RaceType == "s-sp" || CDGameContext.CurrentChallenge.RaceType == "sp")
-				return CDRes.std_score_bonus + ": -" + CDHelper.FormatTimespan(CDGameContext.Score.BonusTime, 1);
+				return CDRes.std_time_bonus + ": -" + CDHelper.FormatTimespan(CDGameContext.Score.BonusTime, 1);
 			else
-				return CDRes.std_time_bonus + ": +" + CDHelper.FormatValue(CDGameContext.Score.BonusScore);
+				return CDRes.std_score_bonus + ": +" + CDHelper.FormatValue(CDGameContext.Score.BonusScore);
 		}
 		
 		private string GetFinalScoreString()
