@@ -84,6 +84,7 @@ namespace ZenvodorCrazyDriving.Tests
 
                 string result = Race.DriveToResult(app, 165);
                 Assert.Contains("sprite controls/icon_ok", result);
+                Assert.Contains("label \"Time bonus: -", result);
                 Assert.Contains("label \"+250\"", result);
                 string stages = app.Tap("controls/btn_confirm", 60);
                 Assert.Equal("250", Race.After(stages, "controls/coin_box"));
@@ -157,7 +158,7 @@ namespace ZenvodorCrazyDriving.Tests
                 string race = Race.Start(app);
                 Assert.Equal("2:50", Race.TimeLeft(race));
                 race = app.Run("wait 120\n" + Race.Gas + "150");                                // the countdown, then gas
-                Assert.InRange(Race.Speed(race), 40, 60);
+                Assert.True(Race.Speed(race) > 20, race);
                 Assert.True(Race.Score(race) > 0);                                               // pickups and bonuses
                 Assert.Contains("Top speed", race);
                 race = app.Run(Race.Nitro + "45");

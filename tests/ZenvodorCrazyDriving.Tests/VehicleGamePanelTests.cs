@@ -6,7 +6,6 @@ using FarseerPhysics.Dynamics;
 using FarseerPhysics.Factories;
 using Microsoft.Xna.Framework;
 using Xunit;
-using Zenvodor.CrazyDrivingBase.Common;
 using Zenvodor.CrazyDrivingBase.Domain;
 using Zenvodor.CrazyDrivingBase.Engine;
 using Zenvodor.CrazyDrivingBase.Scenes.Game.Items;
@@ -22,8 +21,7 @@ namespace ZenvodorCrazyDriving.Tests
         public void Gas_on_flat_ground_drives_the_car_and_counts_no_air_time()
         {
             Android.App.Host.Configure(Path.Combine(Path.GetTempPath(), "cd-panel-" + Guid.NewGuid().ToString("N")), null);
-            CDGameContext.SetCurrentChallenge(new TuningTestChallenge());
-            var stage = CDGameContext.CurrentChallenge.Stage;
+            var stage = new TuningTestChallenge().Stage;
             var world = new World(new Vector2(0f, stage.Gravity));
             // Ground of a single edge in the terrain's category: a wheel resting on it holds that one contact alone
             // (the terrain's chain gives a contact per nearby edge, so the last one in a wheel's list is seldom the touching one).
@@ -31,7 +29,7 @@ namespace ZenvodorCrazyDriving.Tests
             ground.BodyType = BodyType.Static;
             ground.Friction = stage.Friction;
             ground.CollisionCategories = Category.Cat1;
-            var car = new VehicleGamePanel(CDContext.SelectedVehicle, TuningHelper.GetTuningConfig(null), world, new CCPoint(160f, 100f), 130f);
+            var car = new VehicleGamePanel(VehicleHelper.GetDefaultVehicle(), TuningHelper.GetTuningConfig(null), world, new CCPoint(160f, 100f), 130f);
             int airTimes = 0;
             car.AirTimeDone += multiplier => airTimes++;
             var controls = new GameControls();
