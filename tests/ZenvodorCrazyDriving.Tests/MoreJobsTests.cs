@@ -50,9 +50,7 @@ namespace ZenvodorCrazyDriving.Tests
                 app.DismissHelp();
                 app.Tap("\"Start\"", 90);
                 app.Run("tap 400 240\nwait 100\ntap 600 100 300");          // start, then nitro
-                for (int i = 0; i < 20 && !app.Has("Race result"); i++)
-                    app.Run("tap 600 300 300");                             // gas to the finish
-                Assert.Contains("Final time", app.Screen);
+                Assert.Contains("Final time", Race.DriveToResult(app, 170));    // gas to the finish
                 Assert.Contains("Result sent!", app.Tap("controls/btn_confirm", 40));
                 Assert.Equal(1, fixture.Server.Count("tournaments_submit_result.php", "&a=3&b="));
 
