@@ -17,7 +17,8 @@ namespace ZenvodorCrazyDriving.Tests
             string data;
             using (var app = App.Start(server: server.Url))
             {
-                string menu = app.Tap("\"Race\"", 60);
+                app.Tap("\"Race\"", 60);
+                string menu = OnlineChallengeTests.Until(app, "btn_player");
                 Assert.Matches("label \"Player\\d+\"", menu);
                 Assert.Contains("Welcome to the online races", menu);     // seed.txt's info message
                 app.Tap("controls/btn_player", 10);
@@ -26,7 +27,8 @@ namespace ZenvodorCrazyDriving.Tests
             }
             using (var app = App.Start(data, server.Url))
             {
-                string menu = app.Tap("\"Race\"", 60);         // the stored player logs in again: no new registration
+                app.Tap("\"Race\"", 60);                      // the stored player logs in again: no new registration
+                string menu = OnlineChallengeTests.Until(app, "btn_player");
                 Assert.Contains("label \"Zed Racer\"", menu);
                 Assert.Contains("Welcome to the online races", menu);
             }
@@ -44,6 +46,15 @@ namespace ZenvodorCrazyDriving.Tests
 
         public OnlineChallengeTests(ServerFixture server) { this.server = server; }
 
+        // Runs frames until text shows (server replies come in real time), requires it, and lets it settle.
+        internal static string Until(App app, string text)
+        {
+            for (int i = 0; i < 40 && !app.Has(text); i++)
+                app.Run("wait 10");
+            Assert.True(app.Has(text), "not on screen: " + text + "\n" + app.Screen);
+            return app.Run("wait 20");
+        }
+
         // Holds gas in 10-second touches until the result shows, then waits for its buttons.
         static string Race(App app)
         {
@@ -55,6 +66,7 @@ namespace ZenvodorCrazyDriving.Tests
         static void WinFirstStage(App app)
         {
             app.Tap("\"Race\"", 60);
+            Until(app, "btn_player");
             app.Tap("\"Single player\"", 40);
             app.DismissHelp();
             app.Tap("label \"1\"", 30);
@@ -64,7 +76,8 @@ namespace ZenvodorCrazyDriving.Tests
             app.Run("tap 400 240\nwait 5");
             Assert.Contains("label \"+250\"", Race(app));
             app.Tap("controls/btn_confirm", 60);
-            app.Tap("controls/std_button_back", 60);     // the race menu's login uploads the prize
+            app.Tap("controls/std_button_back", 30);     // the race menu's login uploads the prize
+            Until(app, "btn_player");
         }
 
         [Fact]
@@ -81,54 +94,60 @@ namespace ZenvodorCrazyDriving.Tests
                 a.DismissHelp();
                 a.Tap("label \"Speed\"", 40);
                 a.Tap("stages/day-forest", 40);
-                string created = a.Tap("controls/btn_buy", 40);
-                Assert.Contains("Challenge created!", created);
+                a.Tap("controls/btn_buy", 10);
+                string created = Until(a, "Challenge created!");
                 Assert.Contains("label \"150\"", created);
                 a.Tap("controls/btn_confirm", 60);
 
                 // 13: the open list refuses a player without gold and lets B join and pay
                 c.Tap("\"Race\"", 60);
+                Until(c, "btn_player");
                 c.Tap("\"Challenges\"", 40);
                 c.Tap("\"Open\"", 60);
+                Until(c, "btn_buy");
                 c.DismissHelp();
                 Assert.Contains("Not enough gold or points", c.Tap("controls/btn_buy", 10));
                 b.Tap("\"Challenges\"", 40);
                 b.Tap("\"Open\"", 60);
+                Until(b, "btn_buy");
                 b.DismissHelp();
                 Assert.Contains("Prize +180", b.Screen);
                 b.Tap("controls/btn_buy", 20);
-                string accepted = b.Tap("controls/btn_confirm", 40);
-                Assert.Contains("Challenge accepted!", accepted);
+                b.Tap("controls/btn_confirm", 10);
+                string accepted = Until(b, "Challenge accepted!");
                 Assert.Contains("label \"150\"", accepted);
                 b.Tap("controls/btn_confirm", 60);
 
-                // both race at once; A eases off for three seconds and sends first
+                // both race at once; A eases off for ten seconds and sends first
                 Parallel.Invoke(() =>
                 {
                     a.Tap("\"Start\"", 60);
-                    a.Run("tap 400 240\nwait 5\ntap 600 300 300\nwait 90");
+                    a.Run("tap 400 240\nwait 5\ntap 600 300 300\nwait 300");
                     Race(a);
-                    Assert.Contains("Waiting for your opponent", a.Tap("controls/btn_confirm", 30));
+                    a.Tap("controls/btn_confirm", 10);
+                    Until(a, "Waiting for your opponent");
                 }, () =>
                 {
                     b.Tap("\"Start\"", 60);
                     b.Run("tap 400 240\nwait 5");
                     Race(b);
                 });
-                Assert.Contains("Challenge closed!", b.Tap("controls/btn_confirm", 30));
+                b.Tap("controls/btn_confirm", 10);
+                Until(b, "Challenge closed!");
 
                 // 11: B's next login brings the prize (CAM record) with a toast
-                string menu = b.Tap("controls/btn_confirm", 60);
-                Assert.Contains("Your account changed", menu);
+                b.Tap("controls/btn_confirm", 30);
+                string menu = Until(b, "Your account changed");
                 Assert.Contains("label \"330\"", menu);
 
                 // 14: B's history, the winner's trophy, and A's detail with A's car and points uploaded at login
                 b.Tap("\"History\"", 60);
+                Until(b, "vs_text");
                 Assert.Contains("controls/icon_win", b.DismissHelp());
-                string detail = b.Tap("controls/list_item_bg01", 60);
+                b.Tap("controls/list_item_bg01", 10);
+                string detail = Until(b, "sprite body_front");
                 Assert.Contains("label \"" + nameA + "\"", detail);
                 Assert.Matches("controls/points_icon @ [^\n]*\nlabel \"10\"", detail);
-                Assert.Contains("sprite body_front", detail);
             }
         }
     }
