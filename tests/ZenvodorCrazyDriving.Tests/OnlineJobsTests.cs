@@ -22,7 +22,8 @@ namespace ZenvodorCrazyDriving.Tests
                 Assert.Matches("label \"Player\\d+\"", menu);
                 Assert.Contains("Welcome to the online races", menu);     // seed.txt's info message
                 app.Tap("controls/btn_player", 10);
-                Assert.Contains("label \"Zed Racer\"", app.Run("type Zed Racer\nwait 30"));
+                app.Run("type Zed Racer");
+                OnlineChallengeTests.Until(app, "label \"Zed Racer\"");
                 data = app.DataDir;
             }
             using (var app = App.Start(data, server.Url))
