@@ -56,13 +56,7 @@ namespace ZenvodorCrazyDriving.Tests
             return app.Run("wait 20");
         }
 
-        // Holds gas in 10-second touches until the result shows, then waits for its buttons.
-        static string Race(App app)
-        {
-            for (int i = 0; i < 20 && !app.Has("\"Race result\""); i++)
-                app.Run("tap 600 300 300");
-            return app.Run("wait 90");
-        }
+        static string Race(App app) { return Tests.Race.DriveToResult(app, 170); }
 
         static void WinFirstStage(App app)
         {

@@ -51,7 +51,7 @@ namespace ZenvodorCrazyDriving.Tests
         // Holds gas, letting go now and then so the nose comes down, until the result dialog shows or maxSeconds pass.
         public static string DriveToResult(App app, int maxSeconds)
         {
-            for (int s = 0; s < maxSeconds && !app.Has("controls/icon_ok") && !app.Has("controls/icon_fail"); s += 5)
+            for (int s = 0; s < maxSeconds && !app.Has("\"Race result\""); s += 5)
                 app.Run(Gas + "60\nwait 10\n" + Gas + "60\nwait 10");
             return app.Run("wait 90");     // the crown and prize boxes pop in
         }
