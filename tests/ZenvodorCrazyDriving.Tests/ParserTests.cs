@@ -67,5 +67,18 @@ namespace ZenvodorCrazyDriving.Tests
             Assert.Equal("Try later", StoreDataTransferParser.ParseResult(Post("XXX#Try later")).ErrorMessage);
             Assert.Contains("(!777!)", StoreDataTransferParser.ParseResult(Post("XXX")).ErrorMessage);
         }
+
+        [Fact]
+        public void RecordsAreSplitOnHashAndBar()
+        {
+            var ladder = LadderPlayersParser.ParseResult(Get("7#Me#AND.1#120#10#6#3#1#0||1#Ann#wp8#300#20#15#4#1#0|2#Bo"));
+            Assert.True(ladder.IsOk);
+            Assert.Equal("Me", ladder.MyPlayer.PlayerName);
+            Assert.Equal(120, ladder.MyPlayer.PointsAmount);
+            Assert.Equal(2, ladder.Players.Count);              // the empty record is dropped
+            Assert.Equal(15, ladder.Players[0].CountWon);
+            Assert.Null(ladder.Players[1].PlayerName);          // a short record gives defaults
+            Assert.Equal(CDRes.on_playerdetails_err_not_found, LadderPlayersParser.ParseResult(Get("5")).ErrorMessage);
+        }
     }
 }
