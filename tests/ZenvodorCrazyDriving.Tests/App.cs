@@ -36,7 +36,8 @@ namespace ZenvodorCrazyDriving.Tests
                 RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false,
                 WorkingDirectory = AppContext.BaseDirectory
             };
-            if (server != null) psi.Environment["CD_SERVER_ADDRESS"] = server;
+            // Without a game server the app still talks only to this machine (a port where nothing listens).
+            psi.Environment["CD_SERVER_ADDRESS"] = server ?? "http://127.0.0.1:1/";
             process = Process.Start(psi);
             process.OutputDataReceived += (s, e) => { if (e.Data != null) Line(e.Data); };
             process.ErrorDataReceived += (s, e) => { if (e.Data != null) lock (output) output.AppendLine(e.Data); };
