@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Zenvodor.Common.Common;
-using Zenvodor.Common.Services.Logging;
+using Zenvodor.CrazyDrivingBase.Common;
 using Zenvodor.CrazyDrivingBase.Online.Entity;
 
 namespace Zenvodor.CrazyDrivingBase.Online
@@ -112,36 +111,12 @@ namespace Zenvodor.CrazyDrivingBase.Online
 
         private static MPPlayer LoadPlayer()
         {
-            var result = new MPPlayer();
-            try
-            {
-                if (StorageEngine.FileExists(PREF_FOLDER, PREF_NAME))
-                {
-                    var bytes = StorageEngine.ReadFile(PREF_FOLDER, PREF_NAME);
-                    var data = EncryptionHelper.DecryptFromBytes_Aes(bytes);
-                    result = ObjectSerializer<MPPlayer>.XmlDeserialize(data) ?? new MPPlayer();
-                }
-            }
-            catch (Exception e)
-            {
-                LogHelper.LogException(e);
-            }
-            return result;
+            return CDStorage.Load<MPPlayer>(PREF_FOLDER, PREF_NAME);
         }
 
         private static void SavePlayer()
         {
-            try
-            {
-                var raw = ObjectSerializer<MPPlayer>.XmlSerialize(player);
-                var bytes = EncryptionHelper.EncryptToBytes_Aes(raw);
-
-                StorageEngine.WriteFile(PREF_FOLDER, PREF_NAME, bytes);
-            }
-            catch (Exception e)
-            {
-                LogHelper.LogException(e);
-            }
+            CDStorage.Save(PREF_FOLDER, PREF_NAME, player);
         }
 
         #endregion
