@@ -51,12 +51,25 @@ namespace ZenvodorCrazyDriving.Tests
         {
             var app = new App(dataDir, server, device, paid);
             if (toMainMenu)
-            {
-                app.Run("wait 90");
-                app.DismissHelp();
-                if (app.Has("controls/btn_cancel")) app.Run("tap 331 158\nwait 20");     // the review prompt, answered no (first run only)
-            }
+                app.Until(s =>      // at rest, however long the loading takes; the review prompt (first run only) answered no
+                {
+                    if (s.Contains("controls/help_lady")) app.Run("tap 400 240\nwait 20");
+                    else if (s.Contains("controls/btn_cancel")) app.Run("tap 331 158\nwait 20");
+                    else return s.Contains("\"Car dealer\" controls/std_button_red @ 512,");
+                    return false;
+                });
             return app;
+        }
+
+        /// <summary>Lets frames pass until the screen is done (at most tries x 10 frames); returns that screen.</summary>
+        public string Until(Func<string, bool> done, int tries = 60)
+        {
+            for (int i = 0; i < tries; i++)
+            {
+                string screen = Run("wait 10");
+                if (done(screen)) return screen;
+            }
+            throw new TimeoutException(Screen);
         }
 
         void Line(string line)

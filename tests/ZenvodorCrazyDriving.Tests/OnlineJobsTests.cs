@@ -50,9 +50,7 @@ namespace ZenvodorCrazyDriving.Tests
         // Runs frames until text shows (server replies come in real time), requires it, and lets it settle.
         internal static string Until(App app, string text)
         {
-            for (int i = 0; i < 40 && !app.Has(text); i++)
-                app.Run("wait 10");
-            Assert.True(app.Has(text), "not on screen: " + text + "\n" + app.Screen);
+            if (!app.Has(text)) app.Until(s => s.Contains(text), 40);
             return app.Run("wait 20");
         }
 

@@ -12,7 +12,7 @@ namespace ZenvodorCrazyDriving.Tests
         /// <summary>A new player starts with no gold: this one buys 20000 in the store, a purchase the test's own call marks paid.</summary>
         public static App StartWithGold(ServerFixture server)
         {
-            var app = Start(null, server.Url, "ctr_gld_010");
+            var app = App.Start(null, server.Url, paid: "ctr_gld_010");
             Tap(app, "\"Car dealer\"");
             app.DismissHelp();
             ToStoreAndBuy(app);
@@ -29,33 +29,6 @@ namespace ZenvodorCrazyDriving.Tests
             app.Tap("controls/btn_confirm");
             app.Run("back\nwait 40");
         }
-
-        /// <summary>Starts the app and brings it to the main menu at rest, answering its help lady and its review prompt (no)
-        /// on the way, however long the loading takes.</summary>
-        public static App Start(string dataDir, string server, string paid = null)
-        {
-            var app = App.Start(dataDir, server, toMainMenu: false, paid: paid);
-            Until(app, s =>
-            {
-                if (s.Contains("controls/help_lady")) app.Run("tap 400 240\nwait 20");
-                else if (s.Contains("controls/btn_cancel")) app.Run("tap 331 158\nwait 20");
-                else return s.Contains("\"Car dealer\" controls/std_button_red @ 512,");
-                return false;
-            });
-            return app;
-        }
-
-        /// <summary>Lets frames pass until the screen is done (at most 20 s); returns that screen.</summary>
-        public static string Until(App app, Func<string, bool> done)
-        {
-            for (int i = 0; i < 60; i++)
-            {
-                string screen = app.Run("wait 10");
-                if (done(screen)) return screen;
-            }
-            throw new TimeoutException(app.Screen);
-        }
-
 
         /// <summary>The lines of the last screen holding text and lying on the screen (not slid off to the side).</summary>
         public static string[] OnScreen(App app, string text)
@@ -126,7 +99,7 @@ namespace ZenvodorCrazyDriving.Tests
         public void A_car_bought_for_gold_is_owned_and_selected_and_without_enough_gold_the_store_is_offered()
         {
             string data;
-            using (var app = Shop.Start(null, server.Url, "ctr_gld_010"))
+            using (var app = App.Start(null, server.Url, paid: "ctr_gld_010"))
             {
                 data = app.DataDir;
                 app.Tap("\"Car dealer\"", 40);
@@ -146,7 +119,7 @@ namespace ZenvodorCrazyDriving.Tests
                 Assert.DoesNotContain("label \"Jessica\"", dealer);    // no longer for sale: the next car shows
                 Assert.Contains("control CDControlButton \"1,000\" controls/btn_buy", dealer);
             }
-            using (var app = Shop.Start(data, server.Url))
+            using (var app = App.Start(data, server.Url))
             {
                 Shop.ToGarage(app);
                 Assert.Contains("label \"Jessica\"", app.Screen);
@@ -161,7 +134,7 @@ namespace ZenvodorCrazyDriving.Tests
         public void Body_glass_and_rims_recoloured_are_kept_on_confirm_and_restored_on_cancel()
         {
             string data, body, glass, rims;
-            using (var app = Shop.Start(null, null))
+            using (var app = App.Start(null, null))
             {
                 data = app.DataDir;
                 Shop.ToGarage(app);
@@ -187,7 +160,7 @@ namespace ZenvodorCrazyDriving.Tests
                 Assert.Equal(body, Shop.Picker(app));
                 Assert.NotEqual(glass, rims);
             }
-            using (var app = Shop.Start(data, null))
+            using (var app = App.Start(data, null))
             {
                 Shop.ToGarage(app);
                 Shop.Tap(app, "\"Customize\"");
