@@ -26,12 +26,14 @@ namespace ZenvodorCrazyDriving.Tests
 
         public string DataDir { get; private set; }
 
-        App(string dataDir, string server, string device, string paid)
+        App(string dataDir, string server, string device, string paid, bool licensed)
         {
             DataDir = dataDir ?? Path.Combine(Path.GetTempPath(), "cdapp-" + Guid.NewGuid().ToString("N"));
-            // The host example, or with paid this test assembly's launcher, which marks that product's next purchase paid first.
-            string host = Path.Combine(AppContext.BaseDirectory, paid != null ? "ZenvodorCrazyDriving.Tests.dll" : "AndroidHost.dll");
-            var psi = new ProcessStartInfo("dotnet", "\"" + host + "\" --data \"" + DataDir + "\"" + (device != null ? " --device " + device : "") + (paid != null ? " --paid " + paid : ""))
+            // The host example, or with paid or licensed this test assembly's launcher, which marks those products' next purchase
+            // or the app's licence paid first.
+            string host = Path.Combine(AppContext.BaseDirectory, paid != null || licensed ? "ZenvodorCrazyDriving.Tests.dll" : "AndroidHost.dll");
+            var psi = new ProcessStartInfo("dotnet", "\"" + host + "\" --data \"" + DataDir + "\"" + (device != null ? " --device " + device : "")
+                + (paid != null ? " --paid " + paid : "") + (licensed ? " --licensed" : ""))
             {
                 RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false,
                 WorkingDirectory = AppContext.BaseDirectory
@@ -46,10 +48,11 @@ namespace ZenvodorCrazyDriving.Tests
         }
 
         /// <summary>Starts the app; with toMainMenu, waits for the main menu and dismisses its help lady and review prompt.
-        /// paid: store products (comma-separated) whose next purchase the billing stand-in answers paid (a test's own call).</summary>
-        public static App Start(string dataDir = null, string server = null, string device = null, bool toMainMenu = true, string paid = null)
+        /// paid: store products (comma-separated) whose next purchase the billing stand-in answers paid; licensed: the app's licence
+        /// is paid, not a trial (both a test's own call).</summary>
+        public static App Start(string dataDir = null, string server = null, string device = null, bool toMainMenu = true, string paid = null, bool licensed = false)
         {
-            var app = new App(dataDir, server, device, paid);
+            var app = new App(dataDir, server, device, paid, licensed);
             if (toMainMenu)
                 app.Until(s =>      // at rest, however long the loading takes; the review prompt (first run only) answered no
                 {

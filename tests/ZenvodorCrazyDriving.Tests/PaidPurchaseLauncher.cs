@@ -3,8 +3,9 @@ using System.Collections.Generic;
 namespace ZenvodorCrazyDriving.Tests
 {
     /// <summary>
-    /// Test-only start of the app: the test's own call marks the next purchase of each given store product paid, then the host
-    /// example runs as usual (App.Start with paid). Nothing else can reach the billing stand-in's paid answer.
+    /// Test-only start of the app: the test's own call marks the next purchase of each given store product paid (--paid) and
+    /// the app's licence paid (--licensed), then the host example runs as usual (App.Start with paid or licensed). Nothing else
+    /// can reach the billing stand-in's paid answers.
     /// </summary>
     public static class PaidPurchaseLauncher
     {
@@ -18,6 +19,8 @@ namespace ZenvodorCrazyDriving.Tests
                     Android.Billing.InAppBilling.MarkNextPurchasePaid(product);
                 rest.RemoveRange(i, 2);
             }
+            if (rest.Remove("--licensed"))
+                Android.Billing.InAppBilling.MarkLicensePaid();
             return AndroidHost.Program.Main(rest.ToArray());
         }
     }

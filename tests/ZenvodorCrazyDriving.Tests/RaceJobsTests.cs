@@ -1,6 +1,9 @@
+using System;
+using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
+using Zenvodor.CrazyDrivingBase.Domain;
 
 namespace ZenvodorCrazyDriving.Tests
 {
@@ -102,6 +105,33 @@ namespace ZenvodorCrazyDriving.Tests
 
 namespace ZenvodorCrazyDriving.Tests
 {
+    [Collection("AppData")]     // the progress is saved through the game's own UserStats in this process
+    public class SinglePlayerTrialTests
+    {
+        [Fact]
+        public void TheTrialOpensChallengesUpToNumberThreeAndRefusesLaterOnesWithTheStorePage()
+        {
+            string data = Path.Combine(Path.GetTempPath(), "cdapp-" + Guid.NewGuid().ToString("N"));
+            Android.App.Host.Configure(data, null);
+            var stats = UserStats.Load();
+            stats.CompletedSPChallenges.AddRange(new[] { 0, 1, 2 });      // the first three won: numbers 3 and 4 open
+            stats.Save();
+            using (var app = App.Start(data))
+            {
+                app.Tap("\"Race\"", 40);
+                app.Tap("\"Single player\"", 40);
+                app.DismissHelp();
+                Assert.Contains("controls/btn_play", app.Tap("label \"4\"", 30));          // number 3: its details
+                app.Tap("controls/btn_cancel", 30);
+                string refused = app.Tap("label \"5\"", 30);                               // number 4: the trial's dialog
+                Assert.Contains("label \"in the trial version.\"", refused);
+                Assert.DoesNotContain("controls/btn_play", refused);
+                app.Tap("controls/btn_confirm", 30);
+                Assert.Contains("intent: android.intent.action.VIEW market://details?id=zenvodor.crazydrivinglite.monodroid", app.Output);
+            }
+        }
+    }
+
     public class TuningJobTests
     {
         [Fact]

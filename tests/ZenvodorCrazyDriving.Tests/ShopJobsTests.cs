@@ -96,10 +96,10 @@ namespace ZenvodorCrazyDriving.Tests
         public CarDealerTests(ServerFixture server) { this.server = server; }
 
         [Fact]
-        public void A_car_bought_for_gold_is_owned_and_selected_and_without_enough_gold_the_store_is_offered()
+        public void A_car_bought_for_gold_is_owned_and_selected_without_enough_gold_the_store_is_offered_and_the_trial_sells_none()
         {
             string data;
-            using (var app = App.Start(null, server.Url, paid: "ctr_gld_010"))
+            using (var app = App.Start(null, server.Url, paid: "ctr_gld_010", licensed: true))
             {
                 data = app.DataDir;
                 app.Tap("\"Car dealer\"", 40);
@@ -119,11 +119,15 @@ namespace ZenvodorCrazyDriving.Tests
                 Assert.DoesNotContain("label \"Jessica\"", dealer);    // no longer for sale: the next car shows
                 Assert.Contains("control CDControlButton \"1,000\" controls/btn_buy", dealer);
             }
-            using (var app = App.Start(data, server.Url))
+            using (var app = App.Start(data, server.Url))      // a plain start: the trial, whatever the gold
             {
                 Shop.ToGarage(app);
                 Assert.Contains("label \"Jessica\"", app.Screen);
-                Assert.Contains("label \"19250\"", app.Screen);
+                app.Tap("controls/btn_home", 40);
+                Shop.Tap(app, "\"Car dealer\"");
+                Assert.Contains("label \"in the trial version.\"", app.Tap("controls/btn_buy"));
+                Assert.Contains("label \"19250\"", app.Tap("controls/btn_confirm"));
+                Assert.Contains("intent: android.intent.action.VIEW market://details?id=zenvodor.crazydrivinglite.monodroid", app.Output);
             }
         }
     }

@@ -1,6 +1,6 @@
 // Stand-in for the store's in-app billing: lists products from billing-catalogue.txt (beside the app), answers every
 // purchase unpaid (cancelled) unless a test's own call marked it paid (MarkNextPurchasePaid), and reports the app licence
-// as a free app's (no trial).
+// as a trial unless a test's own call marked it paid (MarkLicensePaid).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -18,9 +18,16 @@ namespace Android.Billing
 
 	public static class InAppBilling
 	{
-		/// <summary>A free app: its licence is active and not a trial.</summary>
-		public static bool IsTrial { get { return false; } }
-		public static bool IsActive { get { return true; } }
+		static bool licensePaid;
+
+		/// <summary>The app's licence is a trial until it is paid.</summary>
+		public static bool IsTrial { get { return !licensePaid; } }
+
+		/// <summary>For tests only: the app's licence is paid (no trial).</summary>
+		public static void MarkLicensePaid()
+		{
+			licensePaid = true;
+		}
 
 		/// <summary>The catalogue's products among the asked ids (lines "id|name|description|price").</summary>
 		public static List<BillingProduct> GetProducts(IEnumerable<string> productIds)
