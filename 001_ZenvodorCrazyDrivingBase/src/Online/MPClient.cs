@@ -19,7 +19,6 @@ namespace Zenvodor.CrazyDrivingBase.Online
         #region Delegates and Events
 
         public delegate void LoginCompletedDelegate(LoginResult result);
-        public delegate void RegisterCompletedDelegate(RegisterResult result);
         public delegate void UpdatePlayerCompletedDelegate(UpdatePlayerResult result);
         public delegate void StoreAmountsCompletedDelegate(StoreAmountsResult result);
         public delegate void StoreDataTransferCompletedDelegate(StoreDataTransferResult result);
@@ -39,7 +38,6 @@ namespace Zenvodor.CrazyDrivingBase.Online
         public delegate void IAPSubmitCompletedDelegate(IAPSubmitResult result);
 
         public event LoginCompletedDelegate LoginCompleted;
-        public event RegisterCompletedDelegate RegisterCompleted;
         public event UpdatePlayerCompletedDelegate UpdatePlayerCompleted;
         public event StoreAmountsCompletedDelegate StoreAmountsCompleted;
         public event StoreDataTransferCompletedDelegate StoreDataTransferCompleted;
@@ -93,11 +91,6 @@ namespace Zenvodor.CrazyDrivingBase.Online
                     MPContext.LastLoginTime = DateTime.Now;
                 if (LoginCompleted != null) LoginCompleted(result);
             });
-        }
-
-        public void Register(string playerName)
-        {
-            Register(playerName, result => { if (RegisterCompleted != null) RegisterCompleted(result); });
         }
 
         private void Register(string playerName, Action<RegisterResult> completed)
