@@ -67,6 +67,39 @@ namespace ZenvodorCrazyDriving.Tests
         }
     }
 
+    public class TournamentRequirementTests : IClassFixture<ServerFixture>
+    {
+        readonly ServerFixture fixture;
+        public TournamentRequirementTests(ServerFixture fixture) { this.fixture = fixture; }
+
+        [Fact]
+        public void ACarOfTheClassAndAnotherOfTheLevelDoNotJoinATournamentAndNothingIsPaid()
+        {
+            using (var app = App.Start(server: fixture.Url, paid: "ctr_gld_010", licensed: true))
+            {
+                app.Tap("\"Car dealer\"", 40);
+                app.DismissHelp();
+                Shop.ToStoreAndBuy(app);
+                foreach (string car in new[] { "Shannon", "Madeline" })      // a level-1 jeep and a level-2 mini
+                {
+                    for (int i = 0; i < 6 && !app.Has("label \"" + car + "\""); i++)
+                        app.Run("drag 600 240 200 240\nwait 30");
+                    app.Tap("controls/btn_buy");
+                    app.Tap("controls/btn_confirm", 30);
+                }
+                app.Tap("controls/btn_home", 40);
+                app.RaceMenu();
+                app.Tap("\"Tournaments\"", 30);
+                app.Tap("\"Open\"", 60);
+                app.DismissHelp();
+                Assert.StartsWith("label \"9800\"", app.Gold());
+                Assert.Contains("You have no car of the class", app.Tap("control CDControlButton \"150\"", 30));     // the seed's jeep level-2 tournament
+                Assert.StartsWith("label \"9800\"", app.Gold());
+                Assert.Equal(0, fixture.Server.Count("tournaments_join.php"));
+            }
+        }
+    }
+
     public class AdsJobTests : IClassFixture<ServerFixture>
     {
         readonly ServerFixture fixture;

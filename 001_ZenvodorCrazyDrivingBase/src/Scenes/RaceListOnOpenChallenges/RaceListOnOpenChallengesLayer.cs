@@ -384,6 +384,7 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.RaceListOnOpenChallenges
                         MPContext.IsLoginRequested = true;
 
                         UpdateTitlebarValues();
+                        ShowItemsList();
 
                         acceptedDlg = new ConfirmTextDialog(CDHelper.FormatString(CDRes.openchall_accepted, result.ChallengeExpireTimeMinutes), true);
                         acceptedDlg.InitDialog(80, 55);

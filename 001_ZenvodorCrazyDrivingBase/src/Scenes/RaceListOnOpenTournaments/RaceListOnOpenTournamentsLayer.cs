@@ -383,8 +383,7 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.RaceListOnOpenTournaments
 
         /// <summary>
         /// A vehicle class of null, empty or "*" means any class, and a level of 0 or below means
-        /// any level. The two checks are independent: one vehicle may satisfy the class and another
-        /// the level.
+        /// any level. One owned vehicle must satisfy both, as vehicle selection filters.
         /// </summary>
         private bool CheckTournamentRequirements(OnlineTournament tournament)
         {
@@ -393,7 +392,7 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.RaceListOnOpenTournaments
                 var found = false;
                 foreach (var v in CDContext.GameStats.AvailableVehicles)
                 {
-                    if (v.VehicleClass == tournament.AllowedVehicleClass)
+                    if (v.VehicleClass == tournament.AllowedVehicleClass && (tournament.AllowedVehicleLevel <= 0 || v.Level == tournament.AllowedVehicleLevel))
                     {
                         found = true;
                         break;

@@ -44,7 +44,7 @@ namespace Cocos2D
 			get { return Container.Position; }
 			set
 			{
-				float min = Math.Min(0, ViewSize.Height - Container.ContentSize.Height);
+				float min = ViewSize.Height - Container.ContentSize.Height;     // above 0 for a short list: shown from the top
 				Container.Position = new CCPoint(0, Math.Max(min, Math.Min(0, value.Y)));
 				if (Delegate != null) Delegate.ScrollViewDidScroll(this);
 				OnScrolled();
