@@ -65,12 +65,6 @@ namespace ZenvodorCrazyDriving.Tests
                 Assert.Contains("sprite body_front", detail);                 // the winner's car
             }
         }
-    }
-
-    public class TournamentRequirementTests : IClassFixture<ServerFixture>
-    {
-        readonly ServerFixture fixture;
-        public TournamentRequirementTests(ServerFixture fixture) { this.fixture = fixture; }
 
         [Fact]
         public void ACarOfTheClassAndAnotherOfTheLevelDoNotJoinATournamentAndNothingIsPaid()
@@ -93,9 +87,10 @@ namespace ZenvodorCrazyDriving.Tests
                 app.Tap("\"Open\"", 60);
                 app.DismissHelp();
                 Assert.StartsWith("label \"9800\"", app.Gold());
+                int joins = fixture.Server.Count("tournaments_join.php");
                 Assert.Contains("You have no car of the class", app.Tap("control CDControlButton \"150\"", 30));     // the seed's jeep level-2 tournament
                 Assert.StartsWith("label \"9800\"", app.Gold());
-                Assert.Equal(0, fixture.Server.Count("tournaments_join.php"));
+                Assert.Equal(joins, fixture.Server.Count("tournaments_join.php"));
             }
         }
     }

@@ -31,14 +31,14 @@ namespace ZenvodorCrazyDriving.Tests
         }
 
         [Fact]
-        public void AReplyOfTheWrongFormGivesTheParsersError()
+        public async Task AReplyOfTheWrongFormGivesTheParsersError()
         {
             var wrong = new HttpListener();
             string url = "http://127.0.0.1:" + FreePort() + "/";
             wrong.Prefixes.Add(url);
             wrong.Start();
             Environment.SetEnvironmentVariable("CD_SERVER_ADDRESS", url);
-            Task.Run(() =>
+            _ = Task.Run(() =>
             {
                 var ctx = wrong.GetContext();
                 var body = Encoding.UTF8.GetBytes("1001#pc");     // login info needs id, pass code and name
@@ -52,8 +52,7 @@ namespace ZenvodorCrazyDriving.Tests
             var mp = new MPClient();
             mp.LoginCompleted += done.SetResult;
             mp.Login(0);
-            Assert.True(done.Task.Wait(10000), "no reply");
-            var login = done.Task.Result;
+            var login = await done.Task.WaitAsync(TimeSpan.FromSeconds(10));
             wrong.Close();
 
             Assert.True(login.HasError);
