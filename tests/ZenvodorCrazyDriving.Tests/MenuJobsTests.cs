@@ -94,14 +94,9 @@ namespace ZenvodorCrazyDriving.Tests
         public void SwipeStatsAndPictureOfOwnedCarsAndTheChoiceIsKept()
         {
             string data;
-            using (var app = App.Start(server: server.Url, paid: "ctr_gld_010", licensed: true))
+            using (var app = Shop.StartWithGold(server, licensed: true))
             {
                 app.Tap("Car dealer", 40);
-                app.DismissHelp();
-                app.Tap("controls/coin_box", 60);                 // the store: a paid purchase of 20000 gold
-                app.Tap("iap/CTRGLD010", 60);
-                app.Tap("controls/btn_confirm");
-                app.Run("back\nwait 40");
                 app.Tap("controls/btn_buy");                      // the dealer's first car, for 750 gold
                 app.Tap("controls/btn_confirm", 40);
                 app.Tap("controls/btn_home", 40);

@@ -69,11 +69,9 @@ namespace ZenvodorCrazyDriving.Tests
         [Fact]
         public void ACarOfTheClassAndAnotherOfTheLevelDoNotJoinATournamentAndNothingIsPaid()
         {
-            using (var app = App.Start(server: fixture.Url, paid: "ctr_gld_010", licensed: true))
+            using (var app = Shop.StartWithGold(fixture, licensed: true))
             {
                 app.Tap("\"Car dealer\"", 40);
-                app.DismissHelp();
-                Shop.ToStoreAndBuy(app);
                 foreach (string car in new[] { "Shannon", "Madeline" })      // a level-1 jeep and a level-2 mini
                 {
                     for (int i = 0; i < 6 && !app.Has("label \"" + car + "\""); i++)

@@ -9,10 +9,11 @@ namespace ZenvodorCrazyDriving.Tests
     /// <summary>Steps the shop tests share.</summary>
     static class Shop
     {
-        /// <summary>A new player starts with no gold: this one buys 20000 in the store, a purchase the test's own call marks paid.</summary>
-        public static App StartWithGold(ServerFixture server)
+        /// <summary>A new player starts with no gold: this one buys 20000 in the store, a purchase the test's own call marks paid
+        /// (licensed: so is the app's licence).</summary>
+        public static App StartWithGold(ServerFixture server, bool licensed = false)
         {
-            var app = App.Start(null, server.Url, paid: "ctr_gld_010");
+            var app = App.Start(null, server.Url, paid: "ctr_gld_010", licensed: licensed);
             Tap(app, "\"Car dealer\"");
             app.DismissHelp();
             ToStoreAndBuy(app);
