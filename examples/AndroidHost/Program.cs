@@ -49,9 +49,10 @@ namespace AndroidHost
                         Touches(game);
                         break;
                     case "drag":
-                        int dragId = ++touchId;
+                        int dragId = ++touchId, steps = n.Length > 4 ? (int)n[4] : 1;     // moved in N steps, one a frame
                         TouchPanel.AddTouch(dragId, TouchLocationState.Pressed, At(n[0], n[1]));
-                        TouchPanel.AddTouch(dragId, TouchLocationState.Moved, At(n[2], n[3]));
+                        for (int s = 1; s <= steps; s++)
+                            TouchPanel.AddTouch(dragId, TouchLocationState.Moved, At(n[0] + (n[2] - n[0]) * s / steps, n[1] + (n[3] - n[1]) * s / steps));
                         TouchPanel.AddTouch(dragId, TouchLocationState.Released, At(n[2], n[3]));
                         Touches(game);
                         break;

@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Text;
 using Xunit;
+using Zenvodor.Common.Common;
 using Zenvodor.CrazyDrivingBase.Common;
 using Zenvodor.CrazyDrivingBase.Domain;
 using Zenvodor.CrazyDrivingBase.Engine;
@@ -40,6 +42,15 @@ namespace ZenvodorCrazyDriving.Tests
             Assert.False(CDGameContext.Score.IsSuccess);
             Assert.Equal(gold, CDContext.UserStats.CurrentGold);
             Assert.False(SinglePlayerHelper.GetSinglePlayerChallenges()[3].IsAvailable);
+        }
+
+        [Fact]
+        public void A_stats_file_that_reads_as_no_stats_loads_the_defaults()
+        {
+            var nil = Encoding.UTF8.GetBytes("<UserStats xsi:nil=\"true\" xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" />");
+            StorageEngine.WriteFile("settings", "cdusts", EncryptionHelper.EncryptToBytes_Aes(nil));
+
+            Assert.Equal(0, UserStats.Load().CurrentGold);
         }
 
         private static void Race(BaseChallenge challenge, int score, TimeSpan elapsed)

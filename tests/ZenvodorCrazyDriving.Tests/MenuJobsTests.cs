@@ -104,7 +104,7 @@ namespace ZenvodorCrazyDriving.Tests
                 Assert.Contains("controls/help_lady", garage);
                 garage = app.DismissHelp();
                 Assert.Contains("label \"Jessica\"", garage);    // the car just bought
-                Assert.Contains("label \"Lynn\"", app.Run("drag 300 240 100 240\nwait 30"));
+                Assert.Contains("label \"Lynn\"", app.Run("drag 300 240 100 240 4\nwait 30"));      // one swipe of four moves, one car on
 
                 string stats = app.Tap("Stats", 40);
                 Assert.Contains("label \"Top speed\"", stats);

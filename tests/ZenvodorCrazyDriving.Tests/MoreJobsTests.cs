@@ -67,7 +67,7 @@ namespace ZenvodorCrazyDriving.Tests
         }
 
         [Fact]
-        public void ACarOfTheClassAndAnotherOfTheLevelDoNotJoinATournamentAndNothingIsPaid()
+        public void JoinsRefusedForTheCarsOrForAnotherTournamentPayNothingAndLeaveTheListInUse()
         {
             using (var app = Shop.StartWithGold(fixture, licensed: true))
             {
@@ -89,6 +89,27 @@ namespace ZenvodorCrazyDriving.Tests
                 Assert.Contains("You have no car of the class", app.Tap("control CDControlButton \"150\"", 30));     // the seed's jeep level-2 tournament
                 Assert.StartsWith("label \"9800\"", app.Gold());
                 Assert.Equal(joins, fixture.Server.Count("tournaments_join.php"));
+
+                // The same player on a second device joins the free tournament, and one swipe there moves one of its three cars on.
+                using (var other = App.Start(app.DataDir, fixture.Url))
+                {
+                    other.RaceMenu();
+                    other.Tap("\"Tournaments\"", 30);
+                    other.Tap("\"Open\"", 60);
+                    other.DismissHelp();
+                    other.Tap("\"Free\"", 30);
+                    other.Tap("controls/btn_confirm", 40);
+                    other.Tap("controls/btn_confirm", 60);
+                    string car = Regex.Match(other.DismissHelp(), "label \"(\\w+)\" @ \\d+,354 ").Groups[1].Value;
+                    Assert.NotEmpty(car);
+                    Assert.DoesNotContain("label \"" + car + "\"", other.Run("drag 600 300 200 300 3\nwait 30"));
+                }
+                app.Run("drag 400 100 400 400\nwait 30");
+                app.Tap("control CDControlButton \"200\"", 30);
+                string refused = app.Tap("controls/btn_confirm", 60);
+                Assert.Contains("another tournament.", refused);
+                Assert.Contains("control CDControlButton \"200\"", refused);      // the list is back, not the loading panel
+                Assert.StartsWith("label \"9800\"", app.Gold());
             }
         }
     }

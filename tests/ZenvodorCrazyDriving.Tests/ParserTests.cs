@@ -1,8 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
+using System.Globalization;
 using System.Net;
 using System.Reflection;
 using Xunit;
+using Zenvodor.CrazyDrivingBase.Domain;
+using Zenvodor.CrazyDrivingBase.Online.Entity;
 using Zenvodor.CrazyDrivingBase.Online.Parser;
 using Zenvodor.CrazyDrivingBase.Res.Strings;
 
@@ -79,6 +83,23 @@ namespace ZenvodorCrazyDriving.Tests
             Assert.Equal(15, ladder.Players[0].CountWon);
             Assert.Null(ladder.Players[1].PlayerName);          // a short record gives defaults
             Assert.Equal(CDRes.on_playerdetails_err_not_found, LadderPlayersParser.ParseResult(Get("5")).ErrorMessage);
+        }
+
+        [Fact]
+        public void AmountChangesAreSentInTheServersTimeFormatWhateverTheDevicesCulture()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("th-TH");      // a device whose calendar is the Buddhist one
+            try
+            {
+                var change = new UserStatsChange { ChangeId = 4, ChangeTime = new DateTime(2026, 12, 13, 9, 5, 7), ReasonCode = "sp", RefEntityCode = "day-forest", ChangeAmount = 180 };
+                Assert.Equal("&a=4#2026-12-13 09:05:07#sp#day-forest#180#0&b=",
+                    new StoreAmountsParams(new List<UserStatsChange> { change }, new List<UserStatsChange>()).GetEncodedParams());
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
     }
 }

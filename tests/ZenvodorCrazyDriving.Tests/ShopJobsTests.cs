@@ -115,6 +115,7 @@ namespace ZenvodorCrazyDriving.Tests
                 string confirm = app.Tap("controls/btn_buy");
                 Assert.Contains("label \"Buy Jessica\"", confirm);
                 Assert.Contains("label \"for $750?\"", confirm);
+                app.Run("drag 600 240 200 240\nwait 30");            // a flick while the dialog is open changes no car
                 string dealer = app.Tap("controls/btn_confirm", 30);
                 Assert.Contains("label \"19250\"", dealer);            // the title bar's gold
                 Assert.DoesNotContain("label \"Jessica\"", dealer);    // no longer for sale: the next car shows

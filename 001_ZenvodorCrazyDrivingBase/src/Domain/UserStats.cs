@@ -116,7 +116,7 @@ namespace Zenvodor.CrazyDrivingBase.Domain
 					saveNewAsDefault = false;
 					var bytes = StorageEngine.ReadFile(PREF_FOLDER, PREF_NAME);
 					var data = EncryptionHelper.DecryptFromBytes_Aes(bytes);
-					result = ObjectSerializer<UserStats>.XmlDeserialize(data);
+					result = ObjectSerializer<UserStats>.XmlDeserialize(data) ?? result;
 				}
 			}
 			catch (Exception e)

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using Cocos2D;
 using System.IO;
 using Zenvodor.CrazyDrivingBase.Scenes.Game.Items;
@@ -222,10 +223,9 @@ namespace Zenvodor.CrazyDrivingBase.Engine
 
                                     if (indexAux >= 0)
                                     {
-                                        // float.Parse uses the current culture, so on a device
-                                        // whose decimal separator is a comma any fractional
-                                        // coordinate would split wrongly.
-                                        keyPoints.Add(new CCPoint(float.Parse(points[i].Substring(0, indexAux)), float.Parse(points[i].Substring(indexAux + 1))));
+                                        // Track files use a dot for decimals, whatever the
+                                        // device's culture.
+                                        keyPoints.Add(new CCPoint(float.Parse(points[i].Substring(0, indexAux), CultureInfo.InvariantCulture), float.Parse(points[i].Substring(indexAux + 1), CultureInfo.InvariantCulture)));
                                     }
                                 }
                                 else if (l == 1) //Bridges
@@ -237,8 +237,8 @@ namespace Zenvodor.CrazyDrivingBase.Engine
                                     {
                                         bridgePoints.Add(new Terrain.BridgePoints()
                                             {
-                                                P1 = new CCPoint(float.Parse(values[0]), float.Parse(values[1])),
-                                                P2 = new CCPoint(float.Parse(values[2]), float.Parse(values[3]))
+                                                P1 = new CCPoint(float.Parse(values[0], CultureInfo.InvariantCulture), float.Parse(values[1], CultureInfo.InvariantCulture)),
+                                                P2 = new CCPoint(float.Parse(values[2], CultureInfo.InvariantCulture), float.Parse(values[3], CultureInfo.InvariantCulture))
                                             });
                                     }
                                 }
@@ -249,7 +249,7 @@ namespace Zenvodor.CrazyDrivingBase.Engine
                                     {  
                                         specialPoints.Add(new Terrain.SpecialPoints()
                                         {
-                                            Point = new CCPoint(float.Parse(values[0]), float.Parse(values[1])),
+                                            Point = new CCPoint(float.Parse(values[0], CultureInfo.InvariantCulture), float.Parse(values[1], CultureInfo.InvariantCulture)),
                                             SpecialType = values[2]
                                         });
                                     }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using Microsoft.Xna.Framework;
 using Zenvodor.CrazyDrivingBase.Domain;
 
@@ -52,9 +53,9 @@ namespace Zenvodor.CrazyDrivingBase.Online.Entity
 			String encodedChange = "";
 
 			encodedChange += change.ChangeId + "#";
-			// Fixed 24-hour format; ToString still uses the current culture's calendar and
-			// separators.
-			encodedChange += change.ChangeTime.ToString("yyyy-MM-dd HH:mm:ss") + "#";
+			// Fixed 24-hour format in the invariant culture's calendar and separators, as the
+			// server reads it.
+			encodedChange += change.ChangeTime.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture) + "#";
 			encodedChange += change.ReasonCode + "#";
 			encodedChange += change.RefEntityCode + "#";
 			encodedChange += change.ChangeAmount + "#";

@@ -165,8 +165,8 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.CarDealer
         {
             try
             {
-                // Flicks during a scene transition are ignored.
-                if (!IsInTransition)
+                // Flicks during a scene transition or while a dialog is open are ignored.
+                if (!IsInTransition && dlg == null)
                 {
                     if (vehicles != null && vehicles.Count > 0)
                     {

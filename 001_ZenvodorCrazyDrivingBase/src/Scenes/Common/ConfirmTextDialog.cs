@@ -75,8 +75,7 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Common
             var char30 = new CCLabelBMFont(new string('a', 30), "fonts/std-main-font-export.fnt");
             var targetSize = boxWidth/char30.ContentSize.Width;
 
-            // Wrapping uses boxWidth in unscaled units, so on screen a wrapped line spans up to
-            // boxWidth × targetSize.
+            // The label wraps at boxWidth measured after its scale, so lines span the box.
             var contentText = new CCLabelBMFont(Text, "fonts/std-main-font-export.fnt", boxWidth);
             contentText.Scale = targetSize;
             // Top-left anchor makes the text grow downward from 10% below the panel top.

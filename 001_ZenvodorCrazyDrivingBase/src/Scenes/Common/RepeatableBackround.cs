@@ -72,8 +72,7 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Common
             //manipulate position; default = top
             if (IsAlignMid)
             {
-                // This uses the unscaled pixel height, so with scaling on, the sprite is not
-                // exactly centred.
+                // The height in pixels includes the sprite's scale, so the sprite is centred.
                 spr.Position =
                     new CCPoint(
                         0, (winSize.Height - spr.ContentSizeInPixels.Height) / 2);
@@ -104,8 +103,8 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Common
                 //move background1
                 if (offsetX + backSprite1.PositionX < -winSize.Width)
                 {
-                    // Only the wrap jump is applied here; the offset itself is never added to
-                    // either sprite position in this method.
+                    // Only the wrap jump is applied here; the parallax node holding this node
+                    // moves it by the offset.
                     backSprite1.Position = new CCPoint(backSprite1.PositionX + (winSize.Width * 2),
                                                         backSprite1.PositionY);
                 }

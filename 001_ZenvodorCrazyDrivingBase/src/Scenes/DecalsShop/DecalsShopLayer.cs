@@ -442,7 +442,7 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.DecalsShop
 			// Three rows of buttons share the panel height with two gaps between them. Each button
 			// is then made square using the smaller of the two computed sides.
 			float btnWidth = (panelHeight - (btnGap * 2)) / 3;
-			float btnHeight = (panelWidth - -btnHGap) / 2;
+			float btnHeight = (panelWidth - btnHGap) / 2;
 			if (btnWidth > btnHeight)
 				btnWidth = btnHeight;
 			else if (btnHeight > btnWidth)

@@ -629,6 +629,7 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Game
 
                 if (isQuickRecover)
                 {
+                    RemoveBonusText();
                     bonusText = new BonusGameText(BonusGameText.BonusGameTextTypes.QuickRecover, 0, 0);
                     bonusText.RequestRemove += bonusText_RequestRemove;
                     AddChild(bonusText, ZORDER_GAME_TEXTS);
@@ -941,12 +942,12 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Game
                 Random rndGen = new Random();
                 //get color
                 List<CCColor4F> colors = new List<CCColor4F>();
-                colors.Add(new CCColor4F(255f, 0f, 0f, 255f));
-                colors.Add(new CCColor4F(0f, 255f, 0f, 255f));
-                colors.Add(new CCColor4F(0f, 0f, 255f, 255f));
-                colors.Add(new CCColor4F(160f, 0f, 0f, 255f));
-                colors.Add(new CCColor4F(0f, 160f, 0f, 255f));
-                colors.Add(new CCColor4F(0f, 0f, 160f, 255f));
+                colors.Add(new CCColor4F(1f, 0f, 0f, 1f));
+                colors.Add(new CCColor4F(0f, 1f, 0f, 1f));
+                colors.Add(new CCColor4F(0f, 0f, 1f, 1f));
+                colors.Add(new CCColor4F(160f / 255, 0f, 0f, 1f));
+                colors.Add(new CCColor4F(0f, 160f / 255, 0f, 1f));
+                colors.Add(new CCColor4F(0f, 0f, 160f / 255, 1f));
 
                 var colorIdx = rndGen.Next(colors.Count);
                 var color = colors[colorIdx];

@@ -56,7 +56,7 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Garage
         }
 
         /// <summary>
-        /// Horizontal drag is enabled only while this layer is on screen, and OnExit resets the
+        /// Flicks are enabled only while this layer is on screen, and OnExit resets the
         /// gestures to None. An exception from gesture setup is swallowed so that the vehicle still
         /// refreshes.
         /// </summary>
@@ -66,7 +66,7 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Garage
 
             try
             {
-                TouchPanel.EnabledGestures = GestureType.HorizontalDrag;
+                TouchPanel.EnabledGestures = GestureType.Flick;
                 CCApplication.SharedApplication.OnGesture += this.SharedApplication_OnGesture;
             }
             catch
@@ -245,8 +245,8 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Garage
 
         /// <summary>
         /// Swipes are ignored while the scene is in transition or when the player owns no vehicles.
-        /// A drag counts only when it is more horizontal than vertical, and a leftward drag
-        /// (negative X) moves to the next car.
+        /// A swipe is one flick, so it moves one car; it counts only when it is more horizontal than
+        /// vertical, and a leftward flick (negative X) moves to the next car.
         /// </summary>
         private void SharedApplication_OnGesture(CCGesture gs)
         {
@@ -257,7 +257,7 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Garage
                 {
                     GestureType gestureType = gs.GestureType;
 
-                    if (gestureType == GestureType.HorizontalDrag &&
+                    if (gestureType == GestureType.Flick &&
                         Math.Abs(gs.Delta.Y) < Math.Abs(gs.Delta.X))
                     {
                         if (gs.Delta.X < 0)
@@ -458,8 +458,10 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Garage
         private void HideStats()
         {
             // The flag is cleared before the out animation so that swipes stop refreshing the
-            // stats panel. The main buttons come back at the same time as the panel leaves.
+            // stats panel. The main buttons come back at the same time as the panel leaves. A
+            // slide-in still pending is stopped first.
             this.isShowingStats = false;
+            this.statsPanel.StopAllActions();
             this.statsPanel.RunAction(this.statsPanelAnimOut);
             this.StartAnimationsIn(false);
         }
@@ -469,6 +471,7 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Garage
             // The vehicle is set before the slide-in so the panel never shows stale data.
             this.attrsPanel.SetVehicle(CDContext.SelectedVehicle);
             this.StartAnimationsOut(false);
+            this.statsPanel.StopAllActions();
             this.statsPanel.RunAction(this.statsPanelAnimIn);
             this.isShowingStats = true;
         }

@@ -66,9 +66,9 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.RaceCreateOnChallenge
             lblTitle.Position = new CCPoint(pw/2f, ph);
             this.AddChild(lblTitle);
 
-            // Item width assumes the challenges split evenly between the two rows. With 6
-            // challenges that is 3 per row; at pw=100 each margin is 3 and itemw=(100-4*3)/3≈29.3.
-            int maxPerRow = (challenges.Count) / 2;
+            // Item width fits the longer of the two rows. With 3 coin and 3 points challenges that
+            // is 3 per row; at pw=100 each margin is 3 and itemw=(100-4*3)/3≈29.3.
+            int maxPerRow = Math.Max(challenges.Count(c => c.ChallengePriceType == "g"), challenges.Count(c => c.ChallengePriceType == "p"));
             float marginPerRowElement = pw / 100f * 3f;
             float marginPerColumn = ph / 100f * 3f;
 
@@ -142,8 +142,7 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.RaceCreateOnChallenge
                         lblPrice.Position = new CCPoint(lblPriceX, itemh / 2f);
                         itembutton.AddChild(lblPrice);
 
-                        // Only placed entries advance x. A row with more entries than maxPerRow
-                        // runs past the right edge.
+                        // Only placed entries advance x.
                         lastItemX += itemw + marginPerRowElement;
                     }
                 }

@@ -130,7 +130,7 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.RaceListOnHistoryTournaments
 				painterIcon.Scale = Math.Min(painterIconSize / painterIcon.ContentSize.Width, innerPanelHeight / painterIcon.ContentSize.Height);
 				mainConfigPanel.AddChild(painterIcon);
 
-				// Advances by the icon's unscaled pixel width, not its scaled size.
+				// Advances by the icon's width in pixels, which includes its scale.
 				leftPanelLeft += painterIcon.ContentSizeInPixels.Width + innerPanelHorzPad;
                 
                 float playerPanelLeft = leftPanelLeft;

@@ -503,9 +503,11 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.RaceListOnOpenTournaments
                             }
                             else
                             {
-                                // No reload when the player is already in another tournament; an
-                                // expired tournament or a server error triggers a reload.
+                                // No reload when the player is already in another tournament: the
+                                // list comes back as it was. An expired tournament or a server
+                                // error triggers a reload.
                                 reloadList = false;
+                                ShowItemsList();
                                 ShowToastMessage(Res.Strings.CDRes.opentour_err_other_tournament);
                             }
                         }

@@ -197,6 +197,7 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.RaceMain
 							
 							if(result.InfoMessage != null) {	// If there is a new info message -> store it
 								InfoMessagesStorage.StoreMessage(result.InfoMessage);
+								lastInfoMessageNum = result.InfoMessage.MessageNum;
 								LoadInfoMessage(result.InfoMessage.MessageText, true); 
 							}
 							

@@ -916,6 +916,8 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Tuning
 
                 if (isCreateConfigMode)
                 {
+                    // Saved now, so it can be deleted and is no longer new.
+                    isCreateConfigMode = false;
                     LoadConfigs();
                     confListPanel.ReloadData();
                 }

@@ -62,10 +62,10 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.VehicleSelection
 			base.OnEnter();
 			try
 			{
-				// Only horizontal drags are enabled while this layer is on screen; OnExit turns
+				// Only flicks are enabled while this layer is on screen; OnExit turns
 				// gestures off and unsubscribes so the shared application event does not keep this
 				// layer alive.
-				TouchPanel.EnabledGestures = GestureType.HorizontalDrag;
+				TouchPanel.EnabledGestures = GestureType.Flick;
 				CCApplication.SharedApplication.OnGesture += SharedApplication_OnGesture;
 			}
 			catch
@@ -266,10 +266,11 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.VehicleSelection
 				if(!this.IsInTransition && allowedVehicles != null && allowedVehicles.Count > 0)
 				{
 					GestureType gt = gs.GestureType;
-					if(gt == GestureType.HorizontalDrag)
+					if(gt == GestureType.Flick)
 					{
-						// Only drags that move more sideways than up or down count; dragging left
-						// (negative X) moves to the next vehicle.
+						// One swipe is one flick, so it moves one vehicle. Only flicks that move more
+						// sideways than up or down count; flicking left (negative X) moves to the next
+						// vehicle.
 						if(Math.Abs(gs.Delta.Y) < Math.Abs(gs.Delta.X))
 						{
 							if(gs.Delta.X < 0f)

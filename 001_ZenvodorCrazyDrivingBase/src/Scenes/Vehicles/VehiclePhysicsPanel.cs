@@ -152,8 +152,8 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Vehicles
 				float holderHeight = 5f;
 
 				float holderWidth = ContentSizeInPixels.Width * 3f / 32f;
-				// Uses the untuned wheel positions and full Y sizes as the ground line.
-				float lowestWheel = Math.Min (baseRearWheelPosition.Y - baseRearWheelSize.Y, baseFrontWheelPosition.Y - baseFrontWheelSize.Y);
+				// Uses the bottoms of the untuned wheels (position less radius) as the ground line.
+				float lowestWheel = Math.Min (baseRearWheelPosition.Y - baseRearWheelSize.Y / 2, baseFrontWheelPosition.Y - baseFrontWheelSize.Y / 2);
 
 				var r1 = RearWheel.FixtureList [0].Shape as CircleShape;
 				var r2 = FrontWheel.FixtureList [0].Shape as CircleShape;

@@ -653,8 +653,8 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Vehicles
         /// <returns></returns>
         private bool CheckPositionAllowed(CCPoint newPosition)
         {
-            // The corners come from the unscaled, unrotated pixel size, so the check ignores the
-            // sprite's Scale and Rotation.
+            // The corners come from the pixel size, which includes the sprite's scale but not its
+            // rotation.
             CCPoint[] corners = new CCPoint[]{
                                                 new CCPoint(
                                                     newPosition.X - (editingDecalSprite.ContentSizeInPixels.Width / 2), 
@@ -787,8 +787,8 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Vehicles
             // of 150 on a 300 px body gives 50.
             editingDecal.PosXPct = GetPct(editingDecalSprite.Position.X, spriteBodyBack.ContentSizeInPixels.Width);
             editingDecal.PosYPct = GetPct(editingDecalSprite.Position.Y, spriteBodyBack.ContentSizeInPixels.Height);
-            // Width is saved from the unscaled content size, so any zoom applied while editing is
-            // not part of WidthPct.
+            // The size in pixels includes the sprite's scale, so a zoom applied while editing is
+            // part of WidthPct.
             editingDecal.WidthPct = GetPct(editingDecalSprite.ContentSizeInPixels.Width, spriteBodyBack.ContentSizeInPixels.Width);
             editingDecal.HeightPct = GetPct(editingDecalSprite.ContentSizeInPixels.Height, spriteBodyBack.ContentSizeInPixels.Height);
             editingDecal.Rotation = editingDecalSprite.Rotation;

@@ -460,9 +460,6 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Game.Items
                                 if (!CDContext.Settings.IsHighQuality)
                                 {
                                     count = 4;
-                                    // bridgeItemWidth is shared by all bridges. ResetBox2DBody
-                                    // sizes every new bridge's bodies from the value left by the
-                                    // last bridge built here.
                                     bridgeItemWidth = totalX / count;
                                     bridgeItemWidth += bridgeItemWidth / 100 * 3; //for small gaps between blocks
                                     itemWidth = bridgeItemWidth;
@@ -474,6 +471,9 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Game.Items
                                     count = (int)(totalX / itemWidth) + 1;
                                 }
 
+                                // Kept per bridge: ResetBox2DBody sizes each bridge's bodies from
+                                // its own planks.
+                                bridgePoint.ItemWidth = bridgeItemWidth;
                                 bridgePoint.Vertices = new CCPoint[count];
                                 bridgePoint.Sprites = new CCSprite[count];
                                 for (int i = 0; i < count; ++i)
@@ -677,7 +677,7 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Game.Items
                 Vertices bv = new Vertices();
                 for (int i = 0; i < _nBorderVertices; ++i)
                 {
-                    if (i > 0 && _borderVertices[i].X != _borderVertices[i - 1].X)
+                    if (i == 0 || _borderVertices[i].X != _borderVertices[i - 1].X)
                         bv.Add(new Microsoft.Xna.Framework.Vector2(_borderVertices[i].X / 32, (_borderVertices[i].Y - box2dOffsetY) / 32));
                 }
 
@@ -696,7 +696,6 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Game.Items
             {
                 // These are half-extents in physics units. A 44 px by 20 px plank becomes 0.6875
                 // by 0.3125.
-                var itemWidth = bridgeItemWidth / 2 / 32;
                 var itemHeight = bridgeItemHeight / 2 / 32;
                 var bridgeMassCoeff = 0.125f;
 
@@ -704,6 +703,7 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Game.Items
                 {
                     if (bridgePoint.IsVisible && bridgePoint.Bodies == null)
                     {
+                        var itemWidth = bridgePoint.ItemWidth / 2 / 32;
                         // The collision box is widened by 0.125 units per half, so neighbouring
                         // planks overlap and leave no gaps for wheels.
                         var size = itemWidth + bridgeMassCoeff;
@@ -828,7 +828,7 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Game.Items
 
         /// <summary>
         /// The pickup is found by its Cat5 fixture. IsUsed is set before cleanup so a second
-        /// contact in the same step is ignored. Any exception is swallowed, and true lets the
+        /// contact in the same step is ignored. Any exception is logged, and true lets the
         /// contact proceed.
         /// </summary>
         bool specialItem_OnCollision(Fixture fixtureA, Fixture fixtureB, FarseerPhysics.Dynamics.Contacts.Contact contact)
@@ -861,7 +861,10 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Game.Items
                     }
                 }
             }
-            catch { }
+            catch (Exception ex)
+            {
+                LogHelper.LogException(ex);
+            }
 
             return true;
         }
@@ -1121,6 +1124,7 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Game.Items
             public bool IsVisible;
 
             public CCPoint[] Vertices;
+            public float ItemWidth;
             public Body[] Bodies;
             public Body Edge1;
             public Body Edge2;
