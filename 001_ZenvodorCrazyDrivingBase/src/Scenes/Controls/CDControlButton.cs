@@ -96,9 +96,9 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Controls
 
             //upgrade
             upgradeSprite = new CCSprite("prgbar_upgrade");
-            // The upgrade sprite gets no X scale here, so its width comes only from the texture
-            // rect and is not stretched to Width.
+            // Stretched to Width like the fill, so both crop to the same proportion of the bar.
             upgradeSprite.ScaleY = this.Height / upgradeSprite.ContentSize.Height;
+            upgradeSprite.ScaleX = this.Width / upgradeSprite.ContentSize.Width;
             upgradeSprite.AnchorPoint = new CCPoint(0, 1);
             origUpgWidth = upgradeSprite.ContentSize.Width;
             this.AddChild(upgradeSprite);
@@ -125,7 +125,7 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Controls
 
         public void UpdateUpgradedValue()
         {
-            // The upgrade width uses the same proportion as the fill but has no X scaling.
+            // The upgrade width uses the same proportion and X scaling as the fill.
             var val = origUpgWidth * this.UpgradedValue / this.MaxValue;
             upgradeSprite.SetTextureRect(new CCRect(0, 0, val, upgradeSprite.ContentSize.Height));
         }
