@@ -14,6 +14,14 @@ namespace ZenvodorCrazyDriving.Tests
             return app.DismissHelp();
         }
 
+        /// <summary>From the race menu into the open tournaments list; returns the list.</summary>
+        public static string OpenTournaments(this App app)
+        {
+            app.Tap("\"Tournaments\"", 30);
+            app.Tap("\"Open\"", 60);
+            return app.DismissHelp();
+        }
+
         /// <summary>The gold shown in the title bar: the label after the gold box.</summary>
         public static string Gold(this App app)
         {
@@ -39,9 +47,7 @@ namespace ZenvodorCrazyDriving.Tests
             using (var app = App.Start(server: fixture.Url))
             {
                 string name = Regex.Match(app.RaceMenu(), "label \"(Player\\d+)\"").Groups[1].Value;
-                app.Tap("\"Tournaments\"", 30);
-                app.Tap("\"Open\"", 60);
-                string list = app.DismissHelp();
+                string list = app.OpenTournaments();
                 Assert.Contains("control CDControlButton \"Free\"", list);      // the seed's free tournament, listed first
                 Assert.Contains("label \"+300\"", list);
                 app.Tap("\"Free\"", 30);
@@ -81,9 +87,7 @@ namespace ZenvodorCrazyDriving.Tests
                 }
                 app.Tap("controls/btn_home", 40);
                 app.RaceMenu();
-                app.Tap("\"Tournaments\"", 30);
-                app.Tap("\"Open\"", 60);
-                app.DismissHelp();
+                app.OpenTournaments();
                 Assert.StartsWith("label \"9800\"", app.Gold());
                 int joins = fixture.Server.Count("tournaments_join.php");
                 Assert.Contains("You have no car of the class", app.Tap("control CDControlButton \"150\"", 30));     // the seed's jeep level-2 tournament
@@ -94,9 +98,7 @@ namespace ZenvodorCrazyDriving.Tests
                 using (var other = App.Start(app.DataDir, fixture.Url))
                 {
                     other.RaceMenu();
-                    other.Tap("\"Tournaments\"", 30);
-                    other.Tap("\"Open\"", 60);
-                    other.DismissHelp();
+                    other.OpenTournaments();
                     other.Tap("\"Free\"", 30);
                     other.Tap("controls/btn_confirm", 40);
                     other.Tap("controls/btn_confirm", 60);
