@@ -15,7 +15,6 @@ using Zenvodor.Common.Cocos2d;
 using Zenvodor.Common.Services.Game;
 using Zenvodor.Common.Services.Store;
 using Zenvodor.Common.Services.Logging;
-using Zenvodor.CrazyDrivingBase.Common;
 using Zenvodor.Common.Cocos2d.Controls;
 
 namespace Zenvodor.CrazyDrivingBase.Scenes.IAP
