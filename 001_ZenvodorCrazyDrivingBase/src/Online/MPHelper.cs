@@ -143,10 +143,10 @@ namespace Zenvodor.CrazyDrivingBase.Online
             //REGULAR EXPRESSION
             try
             {
-                string sixpattern = @"[^a-zA-Z0-9 _]";
-                Regex sixrv = new Regex(sixpattern);
+                string unsafeCharsPattern = @"[^a-zA-Z0-9 _]";
+                Regex unsafeCharsRegex = new Regex(unsafeCharsPattern);
 
-                safeValue = sixrv.Replace(safeValue, MPConsts.SAFE_CHARACTER);
+                safeValue = unsafeCharsRegex.Replace(safeValue, MPConsts.SAFE_CHARACTER);
             }
             catch { }  
 

@@ -7,18 +7,18 @@ namespace Zenvodor.CrazyDrivingBase.Online.Parser
 public class DetailHistoryTournamentsParser
 {
 	public static DetailHistoryTournamentsResult ParseResult(DownloadStringCompletedEventArgs e) {
-	    DetailHistoryTournamentsResult r = new DetailHistoryTournamentsResult();
+	    DetailHistoryTournamentsResult result = new DetailHistoryTournamentsResult();
 		
 		// Reads the HTTP reply into the result, with 1000000 passed as a limit.
-		string responseContent = CommonParser.ParseHttpResult(e, r, 1000000);
+		string responseContent = CommonParser.ParseHttpResult(e, result, MPConsts.MAX_RESPONSE_SIZE_LEV2);
 		
-		if (r.IsCancelled || r.HasError) {
-		    return r;
+		if (result.IsCancelled || result.HasError) {
+		    return result;
 		}
 		
-		CommonParser.ParseResult(responseContent, r);
-		if (r.HasError) {
-		    return r;
+		CommonParser.ParseResult(responseContent, result);
+		if (result.HasError) {
+		    return result;
 		}
 		
 		// The reply "5" means the player was not found.
@@ -29,27 +29,27 @@ public class DetailHistoryTournamentsParser
 		    if (resParts.Length >= 7) {
 		        int i = 0;
 
-                r.IsMe = MPHelper.ConvertServerToBool(resParts[i++]);
-		        r.ResultVehicleCode = resParts[i++];
-		        r.ResultVehicleConfigData = resParts[i++];
-		        r.ResultTuningConfigName = resParts[i++];
+                result.IsMe = MPHelper.ConvertServerToBool(resParts[i++]);
+		        result.ResultVehicleCode = resParts[i++];
+		        result.ResultVehicleConfigData = resParts[i++];
+		        result.ResultTuningConfigName = resParts[i++];
 
-                r.PlayerName = resParts[i++];
-		        r.PlayerPointsAmount = MPHelper.ConvertServerToInt(resParts[i++]);
-		        r.PlayerDeviceType = resParts[i++];
+                result.PlayerName = resParts[i++];
+		        result.PlayerPointsAmount = MPHelper.ConvertServerToInt(resParts[i++]);
+		        result.PlayerDeviceType = resParts[i++];
 		
-		        r.IsOk = true;
+		        result.IsOk = true;
 		    } else {
 		        // Fewer than seven fields is reported as unexpected data.
-		        r.HasError = true;
-		        r.ErrorMessage = Res.Strings.CDRes.online_err_unexpected_data + System.Environment.NewLine + Res.Strings.CDRes.online_err_tryagain;
+		        result.HasError = true;
+		        result.ErrorMessage = Res.Strings.CDRes.online_err_unexpected_data + System.Environment.NewLine + Res.Strings.CDRes.online_err_tryagain;
 		    }
 		} else {
-		    r.HasError = true;
-		    r.ErrorMessage = Res.Strings.CDRes.on_playerdetails_err_not_found;
+		    result.HasError = true;
+		    result.ErrorMessage = Res.Strings.CDRes.on_playerdetails_err_not_found;
 		}
 
-		return r;
+		return result;
 	}
 }
 }

@@ -16,7 +16,7 @@ namespace Zenvodor.CrazyDrivingBase.Online.Parser
         {
             ListHistoryTournamentsResult result = new ListHistoryTournamentsResult();
 
-            string httpResult = CommonParser.ParseHttpResult(e, result, 1000000);
+            string httpResult = CommonParser.ParseHttpResult(e, result, MPConsts.MAX_RESPONSE_SIZE_LEV2);
             if (result.IsCancelled || result.HasError)
                 return result;
 

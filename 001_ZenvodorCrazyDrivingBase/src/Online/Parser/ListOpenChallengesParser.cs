@@ -15,7 +15,7 @@ namespace Zenvodor.CrazyDrivingBase.Online.Parser
 			var result = new ListOpenChallengesResult();
 			// The third argument differs per reply type, 1000000 here against 4000 for login and
 			// 500 for short replies.
-			var content = CommonParser.ParseHttpResult(e, result, 1000000);
+			var content = CommonParser.ParseHttpResult(e, result, MPConsts.MAX_RESPONSE_SIZE_LEV2);
 			//no error
 			if (!result.IsCancelled && !result.HasError)
 			{

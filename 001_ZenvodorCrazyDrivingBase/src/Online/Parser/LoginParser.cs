@@ -15,7 +15,7 @@ namespace Zenvodor.CrazyDrivingBase.Online.Parser
 		public static LoginResult ParseResult(DownloadStringCompletedEventArgs e)
 		{
 			var result = new LoginResult ();
-			var content = CommonParser.ParseHttpResult (e, result, 4000);
+			var content = CommonParser.ParseHttpResult (e, result, MPConsts.MAX_RESPONSE_SIZE_LEV1);
 			//no error
 			if (!result.IsCancelled && !result.HasError) {
 				CommonParser.ParseResult (content, result);
@@ -105,16 +105,16 @@ namespace Zenvodor.CrazyDrivingBase.Online.Parser
 			var attributes = content.Split (new string[] { "#" }, StringSplitOptions.None);
 			if (attributes.Length >= 6) 
 			{
-				int a = 1;
+				int c = 1;
 				var changeAmount = new OnlineChangeAmount ();
-				changeAmount.ReasonCode = attributes [a++];
-				changeAmount.RefEntityCode = attributes [a++];
-				changeAmount.ChangeGoldAmount = MPHelper.ConvertServerToInt(attributes[a++]);
-				changeAmount.ChangePointsAmount = MPHelper.ConvertServerToInt(attributes[a++]);
-				changeAmount.IsFromRestore = MPHelper.ConvertServerToBool(attributes[a++]);
+				changeAmount.ReasonCode = attributes [c++];
+				changeAmount.RefEntityCode = attributes [c++];
+				changeAmount.ChangeGoldAmount = MPHelper.ConvertServerToInt(attributes[c++]);
+				changeAmount.ChangePointsAmount = MPHelper.ConvertServerToInt(attributes[c++]);
+				changeAmount.IsFromRestore = MPHelper.ConvertServerToBool(attributes[c++]);
 				//player message (optional)
 				if (attributes.Length >= 7) {
-					changeAmount.PlayerMessage = attributes [a++];
+					changeAmount.PlayerMessage = attributes [c++];
 				}
 				result.ChangeAmounts.Add (changeAmount);
 			}

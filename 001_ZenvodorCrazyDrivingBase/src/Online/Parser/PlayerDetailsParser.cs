@@ -10,7 +10,7 @@ namespace Zenvodor.CrazyDrivingBase.Online.Parser
 		public static PlayerDetailsResult ParseResult(DownloadStringCompletedEventArgs e)
 		{
 			var result = new PlayerDetailsResult();
-			var content = CommonParser.ParseHttpResult(e, result, 1000000);
+			var content = CommonParser.ParseHttpResult(e, result, MPConsts.MAX_RESPONSE_SIZE_LEV2);
 			//no error
 			if (!result.IsCancelled && !result.HasError)
 			{

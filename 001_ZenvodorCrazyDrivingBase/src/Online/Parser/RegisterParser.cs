@@ -12,7 +12,7 @@ namespace Zenvodor.CrazyDrivingBase.Online.Parser
 			var result = new RegisterResult();
 			// A reply other than the status codes "8" and "9" is taken whole as the new player id,
 			// with no format check.
-			var content = CommonParser.ParseHttpResult(e, result, 500);
+			var content = CommonParser.ParseHttpResult(e, result, MPConsts.MAX_RESPONSE_SIZE_STD);
 			//no error
 			if (!result.IsCancelled && !result.HasError)
 			{

@@ -16,15 +16,15 @@ namespace Zenvodor.CrazyDrivingBase.Online.Parser
             var result = new StoreDataTransferResult();
             // Returns the response body and records any cancellation or error on the result
             // object.
-            string jsonResult = CommonParser.ParseHttpResult(e, result, 500);
+            string content = CommonParser.ParseHttpResult(e, result, MPConsts.MAX_RESPONSE_SIZE_STD);
 
             if(!result.IsCancelled && !result.HasError)
             {
-                CommonParser.ParseResult(jsonResult, result);
+                CommonParser.ParseResult(content, result);
                 if(!result.HasError)
                 {
                     //expected value: "1"
-                    if(jsonResult == "1")
+                    if(content == "1")
                     {
                         result.IsOk = true;
                     }

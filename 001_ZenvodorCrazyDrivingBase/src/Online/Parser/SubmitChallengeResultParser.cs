@@ -10,7 +10,7 @@ namespace Zenvodor.CrazyDrivingBase.Online.Parser
 		public static SubmitChallengeResultResult ParseResult(UploadStringCompletedEventArgs e)
 		{
 			var result = new SubmitChallengeResultResult();
-			var content = CommonParser.ParseHttpResult(e, result, 500);
+			var content = CommonParser.ParseHttpResult(e, result, MPConsts.MAX_RESPONSE_SIZE_STD);
 			//no error
 			if (!result.IsCancelled && !result.HasError)
 			{

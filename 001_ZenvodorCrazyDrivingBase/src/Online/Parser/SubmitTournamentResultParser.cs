@@ -15,7 +15,7 @@ namespace Zenvodor.CrazyDrivingBase.Online.Parser
         {
             SubmitTournamentResultResult result = new SubmitTournamentResultResult();
 
-            string httpResult = CommonParser.ParseHttpResult(e, result, 500);
+            string httpResult = CommonParser.ParseHttpResult(e, result, MPConsts.MAX_RESPONSE_SIZE_STD);
             if (result.IsCancelled || result.HasError)
                 return result;
 

@@ -11,7 +11,7 @@ namespace Zenvodor.CrazyDrivingBase.Online.Parser
 			var result = new UpdatePlayerResult();
 			// "8" and "9" are error codes, and any other reply is stored unchanged as the new
 			// player name.
-			var content = CommonParser.ParseHttpResult(e, result, 500);
+			var content = CommonParser.ParseHttpResult(e, result, MPConsts.MAX_RESPONSE_SIZE_STD);
 			//no error
 			if (!result.IsCancelled && !result.HasError)
 			{
