@@ -24,9 +24,9 @@ namespace Zenvodor.CrazyDrivingBase.Engine
             {
                 return ObjectSerializer<DataTransferItem>.XmlSerializeAsString(this);
             }
-            catch (Exception fe)
+            catch (Exception ex)
             {
-                LogHelper.LogException(fe);
+                LogHelper.LogException(ex);
             }
 
             return null;

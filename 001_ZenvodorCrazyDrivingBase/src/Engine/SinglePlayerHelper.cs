@@ -99,9 +99,9 @@ namespace Zenvodor.CrazyDrivingBase.Engine
                     challenge.IsCompleted = true;
 
                     // Each completed challenge unlocks the next two, clamped to the list end.
-                    for (int max = challenge.Number + 1; max < Math.Min(challenge.Number + 3, list.Count); max++)
+                    for (int next = challenge.Number + 1; next < Math.Min(challenge.Number + 3, list.Count); next++)
                     {
-                        list[max].IsAvailable = true;
+                        list[next].IsAvailable = true;
                     }
                 }
             }

@@ -212,11 +212,11 @@ namespace Zenvodor.CrazyDrivingBase.Engine
         /// </summary>
         public static List<Upgrade> GetDefaultUpgrades()
         {
-            var purchasableUpgrades = new List<Upgrade>();
+            var defaultUpgrades = new List<Upgrade>();
 
-            purchasableUpgrades.Add(GetAllUpgradesByCategory(UpgradesCategories.Rims)[0]); // default rims
+            defaultUpgrades.Add(GetAllUpgradesByCategory(UpgradesCategories.Rims)[0]); // default rims
 
-            return purchasableUpgrades;
+            return defaultUpgrades;
         }
 
         /// <summary>

@@ -535,18 +535,18 @@ namespace Zenvodor.CrazyDrivingBase.Engine
 					{
 						// Bonuses add up across upgrades, so a MaxSpeedBonusPct of 0.5 adds 10 *
 						// 0.5 = 5 to max speed.
-						currentVehicleStats.CurrentMaxSpeed += 10 * applied.MaxSpeedBonusPct;
+						currentVehicleStats.CurrentMaxSpeed += VehiclesPhysics.VariationMaxSpeed * applied.MaxSpeedBonusPct;
 					}
 
 					if (applied.TorqueBonusPct != 0)
 					{
-						currentVehicleStats.CurrentRearTorque += 30 * applied.TorqueBonusPct;
-						currentVehicleStats.CurrentFrontTorque += 30 * applied.TorqueBonusPct;
+						currentVehicleStats.CurrentRearTorque += VehiclesPhysics.VariationTorque * applied.TorqueBonusPct;
+						currentVehicleStats.CurrentFrontTorque += VehiclesPhysics.VariationTorque * applied.TorqueBonusPct;
 					}
 
 					if (applied.NosBonusPct != 0)
 					{
-						currentVehicleStats.CurrentMaxNos += 50 * applied.NosBonusPct;
+						currentVehicleStats.CurrentMaxNos += VehiclesPhysics.VariationNosQty * applied.NosBonusPct;
 					}
 
 					if (applied.RecoverBonus != 0)
@@ -557,7 +557,7 @@ namespace Zenvodor.CrazyDrivingBase.Engine
 					if (applied.AirTorqueBonusPct != 0)
 					{
 						// Wheel friction is never changed by upgrades and keeps its base value.
-						currentVehicleStats.CurrentAirTorque += 30 * applied.AirTorqueBonusPct;
+						currentVehicleStats.CurrentAirTorque += VehiclesPhysics.VariationAirTorque * applied.AirTorqueBonusPct;
 					}
                 }
             }
