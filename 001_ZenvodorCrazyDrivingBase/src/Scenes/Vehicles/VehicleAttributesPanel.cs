@@ -82,22 +82,22 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Vehicles
 				float posY = ContentSize.Height - (itmHeight / 2);
 
 				for (int i = 0; i < attributeNames.Length; i++) {
-					var atrr = GetAttribute (allStats, i);
-					atrr.Value = GetValueByIdx (stats, i, false);
-					atrr.Name = attributeNames [i];
-					CreateLabelAndSlider (ref posY, itmHeight, marginY, width, i, atrr);
+					var attr = GetAttribute (allStats, i);
+					attr.Value = GetValueByIdx (stats, i, false);
+					attr.Name = attributeNames [i];
+					CreateLabelAndSlider (ref posY, itmHeight, marginY, width, i, attr);
 				}
 			}
 		}
 
 		private void CreateLabelAndSlider (ref float y, float itmHeight, float marginY, float width, int idx, Attribute attribute)
 		{
-			float lw1 = itmHeight * 1.2f;
+			float labelHeight = itmHeight * 1.2f;
 			// A fixed sample text sets one scale that fits the width and 1.2 row heights, so
 			// labels of different length get the same size.
-			var l = new CCLabelBMFont ("AAAAAAaaaaaAAAAA", "fonts/std-main-font-export.fnt");
-			float sWidth = width / l.ContentSize.Width;
-			float sHeight = lw1 / l.ContentSize.Height;
+			var sampleLabel = new CCLabelBMFont ("AAAAAAaaaaaAAAAA", "fonts/std-main-font-export.fnt");
+			float sWidth = width / sampleLabel.ContentSize.Width;
+			float sHeight = labelHeight / sampleLabel.ContentSize.Height;
 
 			var label = new CCLabelBMFont (attribute.Name, "fonts/std-main-font-export.fnt");
 			label.Scale = Math.Min (sWidth, sHeight);
@@ -131,15 +131,15 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Vehicles
 		{
 			var attr = new Attribute ();
 			foreach (var stat in allStats) {
-				var v = GetValueByIdx (stat, attrIdx, false);
-				var v1 = GetValueByIdx (stat, attrIdx, true);
+				var upgradedValue = GetValueByIdx (stat, attrIdx, false);
+				var baseValue = GetValueByIdx (stat, attrIdx, true);
 				// The minimum comes from base values and the maximum from upgraded values, so the
 				// range spans unupgraded to fully upgraded.
-				if (attr.MinValue == MIN_VALUE || v1 < attr.MinValue) {
-					attr.MinValue = v1;
+				if (attr.MinValue == MIN_VALUE || baseValue < attr.MinValue) {
+					attr.MinValue = baseValue;
 				}
-				if (attr.MaxValue == MIN_VALUE || v > attr.MaxValue) {
-					attr.MaxValue = v;
+				if (attr.MaxValue == MIN_VALUE || upgradedValue > attr.MaxValue) {
+					attr.MaxValue = upgradedValue;
 				}
 			}
 			// Lowers the minimum by 10% of the range so the weakest car still shows a bar: 50..150

@@ -203,13 +203,13 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Vehicles
 			if (wheelsFF != null)
 			{
 				// A tuning value of 100 adds 0.3 to that wheel's base friction.
-				Vehicle.FrontWheel.Friction = this.Stats.CurrentWheelFriction + (0.3f * wheelsFF.Value / 100.0f);
+				Vehicle.FrontWheel.Friction = this.Stats.CurrentWheelFriction + (VehicleHelper.VehiclesPhysics.MaxWheelFrictionVar * wheelsFF.Value / 100.0f);
 			}
 
 			TuningValue wheelsRF = TuningHelper.GetTuningValueByCode(TuningConfig, "wheels_rf");
 			if (wheelsRF != null)
 			{
-				Vehicle.RearWheel.Friction = this.Stats.CurrentWheelFriction + (0.3f * wheelsRF.Value / 100.0f);
+				Vehicle.RearWheel.Friction = this.Stats.CurrentWheelFriction + (VehicleHelper.VehiclesPhysics.MaxWheelFrictionVar * wheelsRF.Value / 100.0f);
 			}
 		}
 
@@ -551,13 +551,13 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Vehicles
 			}
 		}
 
-		bool IsBodyFlying(FarseerPhysics.Dynamics.Body wheel)
+		bool IsBodyFlying(FarseerPhysics.Dynamics.Body body)
 		{
 			//find out if sensors are flying
 			bool result = true;
-			if (wheel.ContactList != null)
+			if (body.ContactList != null)
 			{
-				FarseerPhysics.Dynamics.Contacts.ContactEdge contactEdge = wheel.ContactList;
+				FarseerPhysics.Dynamics.Contacts.ContactEdge contactEdge = body.ContactList;
 				while (contactEdge != null)
 				{
 					// Only fixtures whose first fixture is in Cat1 count as ground; contacts with

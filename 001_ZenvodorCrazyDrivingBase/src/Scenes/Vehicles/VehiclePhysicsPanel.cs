@@ -87,15 +87,15 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Vehicles
 
 		private void InitPhysics ()
 		{
-			baseBodyMass = 2.5f;
+			baseBodyMass = VehicleHelper.VehiclesPhysics.DefaultMass;
 
-			baseFrontFrequency = 3f;
-			baseFrontDamping = 0f;
+			baseFrontFrequency = VehicleHelper.VehiclesPhysics.DefaultSpringFrequency;
+			baseFrontDamping = VehicleHelper.VehiclesPhysics.DefaultSpringDamping;
 
 			baseRearFrequency = baseFrontFrequency;
 			baseRearDamping = baseFrontDamping;
 
-			baseFrontWheelFriction = 1f;
+			baseFrontWheelFriction = VehicleHelper.VehiclesPhysics.BaseWheelFriction;
 			baseRearWheelFriction = baseFrontWheelFriction;
 
 			Body = new Body (World);
@@ -119,11 +119,11 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Vehicles
 			RearWheel.SleepingAllowed = false;
 			RearWheel.Friction = baseFrontWheelFriction;
 			RearWheel.LinearDamping = 0f;
-			RearWheel.AngularDamping = 2f;
+			RearWheel.AngularDamping = VehicleHelper.VehiclesPhysics.DefaultWheelAngularDamping;
 			RearWheel.Mass = 1f;
 			RearWheel.CollisionCategories = Category.Cat4;
 			RearWheel.CollidesWith = Category.Cat1 | Category.Cat2 | Category.Cat5; // no collision with the dummy body and car body
-			RearWheel.Restitution = 0.3f;
+			RearWheel.Restitution = VehicleHelper.VehiclesPhysics.DefaultWheelRestitution;
 
 			baseFrontWheelPosition = Body.Position + VehicleHelper.GetWorldAbsolutePosition (ContentSizeInPixels, Vehicle.PartsLocation.WheelFrontLocation, true);
 			baseFrontWheelDistance = Body.Position.Y - baseFrontWheelPosition.Y;
@@ -134,11 +134,11 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Vehicles
 			FrontWheel.SleepingAllowed = false;
 			FrontWheel.Friction = baseRearWheelFriction;
 			FrontWheel.LinearDamping = 0f;
-			FrontWheel.AngularDamping = 2f;
+			FrontWheel.AngularDamping = VehicleHelper.VehiclesPhysics.DefaultWheelAngularDamping;
 			FrontWheel.Mass = 1f;
 			FrontWheel.CollisionCategories = Category.Cat4;
 			FrontWheel.CollidesWith = Category.Cat1 | Category.Cat2 | Category.Cat5; // no collision with the dummy body and car body
-			FrontWheel.Restitution = 0.3f;
+			FrontWheel.Restitution = VehicleHelper.VehiclesPhysics.DefaultWheelRestitution;
 
 			// Each joint is anchored at the wheel's current position, so both wheels must be
 			// placed first.
@@ -155,10 +155,10 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Vehicles
 				// Uses the bottoms of the untuned wheels (position less radius) as the ground line.
 				float lowestWheel = Math.Min (baseRearWheelPosition.Y - baseRearWheelSize.Y / 2, baseFrontWheelPosition.Y - baseFrontWheelSize.Y / 2);
 
-				var r1 = RearWheel.FixtureList [0].Shape as CircleShape;
-				var r2 = FrontWheel.FixtureList [0].Shape as CircleShape;
+				var rearShape = RearWheel.FixtureList [0].Shape as CircleShape;
+				var frontShape = FrontWheel.FixtureList [0].Shape as CircleShape;
 				float lowestWheelNew = 
-					Math.Min (RearWheel.Position.Y - r1.Radius, FrontWheel.Position.Y - r2.Radius);
+					Math.Min (RearWheel.Position.Y - rearShape.Radius, FrontWheel.Position.Y - frontShape.Radius);
 				// Positive when tuned wheels or heights reach lower than the base car. Only the
 				// body is raised, and the joints then pull the wheels up with it.
 				float moveUp = lowestWheel - lowestWheelNew;
@@ -229,15 +229,15 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Vehicles
 			// clockwise.
 			var r = -MathF.ConvertToDegrees (Body.Rotation);
 
-			float r1 = -MathF.ConvertToDegrees (RearWheel.Rotation);
-			float r2 = -MathF.ConvertToDegrees (FrontWheel.Rotation);
+			float rearRotation = -MathF.ConvertToDegrees (RearWheel.Rotation);
+			float frontRotation = -MathF.ConvertToDegrees (FrontWheel.Rotation);
 
 			bodyPanel.Position = p;
 			bodyPanel.Rotation = r;
-			spriteWheelFront.Rotation = r2;
-			spriteRimFront.Rotation = r2;
-			spriteWheelRear.Rotation = r1;
-			spriteRimRear.Rotation = r1;
+			spriteWheelFront.Rotation = frontRotation;
+			spriteRimFront.Rotation = frontRotation;
+			spriteWheelRear.Rotation = rearRotation;
+			spriteRimRear.Rotation = rearRotation;
 
 			var wheelPositionRear = (new CCPoint (RearWheel.Position) * 32f - Position) / Scale;
 			spriteWheelRear.Position = wheelPositionRear;
@@ -302,7 +302,7 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Vehicles
 
 		private void UpdateWheelRearSize (float valuePct)
 		{
-			float maxPctChange = 20;
+			float maxPctChange = VehicleHelper.VehiclesPhysics.MaxWheelSizeVarPct;
 			// Up to 20% of the base size: value 100 gives +20%, and value -50 gives -10%. Only the
 			// collision radius changes.
 			float pct = maxPctChange * valuePct / 100;
@@ -313,7 +313,7 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Vehicles
 
 		private void UpdateWheelFrontSize (float valuePct)
 		{
-			float maxPctChange = 20;
+			float maxPctChange = VehicleHelper.VehiclesPhysics.MaxWheelSizeVarPct;
 			float pct = maxPctChange * valuePct / 100;
 			frontWheelSize = baseFrontWheelSize + (baseFrontWheelSize * pct / 100);
 			var s = FrontWheel.FixtureList [0].Shape as CircleShape;
@@ -322,7 +322,7 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Vehicles
 
 		private void UpdateRearSpringHeight (float valuePct)
 		{
-			float maxPctChange = 40;
+			float maxPctChange = VehicleHelper.VehiclesPhysics.MaxWheelHeightVarPct;
 			// Up to 40% of the base body-to-wheel distance. Value 100 moves the wheel 0.4 of that
 			// distance further down, measured from the untuned part location.
 			float pct = maxPctChange * valuePct / 100;
@@ -336,7 +336,7 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Vehicles
 
 		private void UpdateFrontSpringHeight (float valuePct)
 		{
-			float maxPctChange = 40;
+			float maxPctChange = VehicleHelper.VehiclesPhysics.MaxWheelHeightVarPct;
 			float pct = maxPctChange * valuePct / 100;
 			var wheelFrontPos = Body.Position + VehicleHelper.GetWorldAbsolutePosition (ContentSizeInPixels, Vehicle.PartsLocation.WheelFrontLocation, true);
 			wheelFrontPos.Y -= ((baseFrontWheelDistance / 100) * pct);
@@ -346,7 +346,7 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Vehicles
 
 		private void UpdateRearSpringHardness (float valuePct)
 		{
-			float maxPctChange = 1;
+			float maxPctChange = VehicleHelper.VehiclesPhysics.MaxSpringFrequencyVar;
 			// Adds up to 1 Hz to the base: value 100 turns 3 Hz into 4 Hz, and value -100 gives 2
 			// Hz.
 			rearSpring.Frequency = baseRearFrequency + (maxPctChange * valuePct / 100);
@@ -354,7 +354,7 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Vehicles
 
 		private void UpdateFrontSpringHardness (float valuePct)
 		{
-			float maxPctChange = 1;
+			float maxPctChange = VehicleHelper.VehiclesPhysics.MaxSpringFrequencyVar;
 			frontSpring.Frequency = baseFrontFrequency + (maxPctChange * valuePct / 100);
 		}
 
