@@ -20,25 +20,25 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Game
             add
             {
                 Action prevHandler;
-                Action newHandler = panelClosedHandler;
+                Action currentHandler = panelClosedHandler;
                 do
                 {
-                    prevHandler = newHandler;
+                    prevHandler = currentHandler;
                     Action newHandlerValue = (Action)Delegate.Combine(prevHandler, value);
-                    newHandler = System.Threading.Interlocked.CompareExchange<Action>(ref panelClosedHandler, newHandlerValue, prevHandler);
-                } while (newHandler != prevHandler);
+                    currentHandler = System.Threading.Interlocked.CompareExchange<Action>(ref panelClosedHandler, newHandlerValue, prevHandler);
+                } while (currentHandler != prevHandler);
             }
             // Same retry loop as add, so a concurrent add or remove is never lost.
             remove
             {
                 Action prevHandler;
-                Action newHandler = panelClosedHandler;
+                Action currentHandler = panelClosedHandler;
                 do
                 {
-                    prevHandler = newHandler;
+                    prevHandler = currentHandler;
                     Action newHandlerValue = (Action)Delegate.Remove(prevHandler, value);
-                    newHandler = System.Threading.Interlocked.CompareExchange<Action>(ref panelClosedHandler, newHandlerValue, prevHandler);
-                } while (newHandler != prevHandler);
+                    currentHandler = System.Threading.Interlocked.CompareExchange<Action>(ref panelClosedHandler, newHandlerValue, prevHandler);
+                } while (currentHandler != prevHandler);
             }
         }
 

@@ -607,7 +607,7 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Game
             vehicle.VehicleCrashed += vehicle_VehicleCrashed;
             vehicle.OneWheelDone += vehicle_OneWheelDone;
             vehicle.MaxSpeedDone += vehicle_MaxSpeedDone;
-            vehicle.AirTimeDone += vehicle_AirTimeTimeDone;
+            vehicle.AirTimeDone += vehicle_AirTimeDone;
             vehicle.GoodLandingDone += vehicle_GoodLandingDone;
 
             fixedNode.AddChild(vehicle, zOrder);
@@ -641,7 +641,7 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Game
             }
         }
 
-        void vehicle_AirTimeTimeDone(int multiplier)
+        void vehicle_AirTimeDone(int multiplier)
         {
             var score = 200 * multiplier;
             ShowBonusText(BonusGameText.BonusGameTextTypes.AirTime, multiplier, score);
@@ -875,14 +875,14 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Game
 
             if(vehicle != null)
             {
-                var currSpeed = vehicle.Stats.CurrentMaxSpeed;
+                var maxSpeed = vehicle.Stats.CurrentMaxSpeed;
                 var minSpeed = 1f;
-                var maxSpeed = Math.Abs(vehicle.LinearSpeed);
+                var speed = Math.Abs(vehicle.LinearSpeed);
 
                 // Clamp keeps the speed within 1..CurrentMaxSpeed, so the scale stays between min
                 // and max.
-                maxSpeed = MathHelper.Clamp(maxSpeed, minSpeed, currSpeed);
-                var speedClamped = maxSpeed - minSpeed;
+                speed = MathHelper.Clamp(speed, minSpeed, maxSpeed);
+                var speedClamped = speed - minSpeed;
 
                 // Step limit per frame is 6% of dt, but never less than 0.006. Example: at dt
                 // 0.016 the limit is 0.006, so going from 0.75 to 0.80 takes about 9 frames.
@@ -892,7 +892,7 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Game
                 // the current max speed it is at min scale. Example: min 0.5, max 1.0, speeds
                 // 1..21, |speed| 11 gives 1.0 - 10*0.5/20 = 0.75. If CurrentMaxSpeed equals 1 the
                 // divisor is zero.
-                camScale = (float) (maxCamScale - (speedClamped * (maxCamScale - minCamScale)) / (currSpeed - minSpeed));
+                camScale = (maxCamScale - (speedClamped * (maxCamScale - minCamScale)) / (maxSpeed - minSpeed));
                 camScale = (float)Math.Round(camScale, 2);
 
                 // Moves the scale toward the target by at most the step limit, so zoom changes

@@ -45,12 +45,12 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Game.Items
             CCSize winSize = CCDirector.SharedDirector.WinSize;
 
             float leftPadding = winSize.Width / 100f * 1f;
-            // Despite its name, this value is 1% of the height and is used as the top margin. It
+            // This value is 1% of the height and is used as the top margin. It
             // is reused further down as the bottom padding inside the HUD holder.
-            float rightPadding = winSize.Height / 100f * 1f;
+            float verticalPadding = winSize.Height / 100f * 1f;
 
             float posX = leftPadding;
-            float posY = winSize.Height - rightPadding;
+            float posY = winSize.Height - verticalPadding;
             float topSectionH = winSize.Height / 100f * 10f;
             float iconSize = (topSectionH / 100f) * 60f;
             // Places the icon a third of the way down the spare space between the icon and the top
@@ -62,7 +62,7 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Game.Items
             iconScore.Color = new CCColor3B(255, 255, 40);
             iconScore.AnchorPoint = new CCPoint(0, 1);
             iconScore.Position = new CCPoint(posX, iconPosY);
-            iconScore.Scale = iconSize / (float)iconScore.ContentSize.Height;
+            iconScore.Scale = iconSize / iconScore.ContentSize.Height;
             this.AddChild(iconScore);
             posX += iconSize + iconSize / 4f;
 
@@ -88,7 +88,7 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Game.Items
                 iconTime.Color = yellowText;
                 iconTime.AnchorPoint = new CCPoint(0, 1);
                 iconTime.Position = new CCPoint(posX, iconPosY);
-                iconTime.Scale = iconSize / (float)iconTime.ContentSize.Height;
+                iconTime.Scale = iconSize / iconTime.ContentSize.Height;
                 this.AddChild(iconTime);
                 posX += iconSize + iconSize / 4f;
 
@@ -111,7 +111,7 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Game.Items
                 iconTarget.Color = new CCColor3B(87, 255, 11);
                 iconTarget.AnchorPoint = new CCPoint(0, 1);
                 iconTarget.Position = new CCPoint(posX, iconPosY);
-                iconTarget.Scale = iconSize / (float)iconTarget.ContentSize.Height;
+                iconTarget.Scale = iconSize / iconTarget.ContentSize.Height;
                 this.AddChild(iconTarget);
                 posX += iconSize + iconSize / 4f;
 
@@ -127,7 +127,7 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Game.Items
 
             //TIME REMAINING TO FINISH
             posX = winSize.Width - leftPadding;
-            posY = winSize.Height - rightPadding;
+            posY = winSize.Height - verticalPadding;
             remainTimeLbl = new CCLabelBMFont(GetRemainingTimeText(), "fonts/std-main-font-export.fnt")
             {
                 Color = CCColor3B.White,
@@ -147,7 +147,7 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Game.Items
             float hudHeight = (winSize.Height / 100f) * 16f;
 
             float innerPadding = (hudWidth / 100f) * 10f;
-            rightPadding = (hudHeight / 100f) * 7f;
+            verticalPadding = (hudHeight / 100f) * 7f;
 
             CCSprite hud = new CCSprite(UIHelper.CI("game/hudholder"));
             hud.ScaleX = hudWidth / hud.ContentSize.Width;
@@ -159,7 +159,7 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Game.Items
             //health
             healthSprites = new List<CCSprite>();
             posX = hud.Position.X - hudWidth / 2.0f + innerPadding;
-            posY = rightPadding + (hudHeight / 100f) * 2f;
+            posY = verticalPadding + (hudHeight / 100f) * 2f;
 
             float iconSpriteW = (hudHeight / 100f) * 26f;
             float betweenSpacing = iconSpriteW / 100f * 5f;
@@ -183,9 +183,9 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Game.Items
             float pbarW = hudWidth / 2.0f - innerPadding - nosIconSize - nosIconPadding;
 
             posX = hud.Position.X;
-            posY = rightPadding;
+            posY = verticalPadding;
             CCSprite nosSprite = new CCSprite(UIHelper.CI("game/hudnos"));
-            nosSprite.Scale = nosIconSize / (float)nosSprite.ContentSize.Height;
+            nosSprite.Scale = nosIconSize / nosSprite.ContentSize.Height;
             nosSprite.AnchorPoint = new CCPoint(0, 0);
             nosSprite.Position = new CCPoint(posX, posY);
             this.AddChild(nosSprite);
@@ -293,7 +293,7 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Game.Items
                 }
 
                 //updating nos bar
-                float barWidth = this.maxNosBarWidth * ((float)vehicle.Stats.CurrentNos / (float)vehicle.Stats.CurrentMaxNos);
+                float barWidth = this.maxNosBarWidth * (vehicle.Stats.CurrentNos / vehicle.Stats.CurrentMaxNos);
                 // Cropping the texture rect from its left edge shortens the bar towards its left
                 // anchor instead of squashing the image.
                 nosBarSprite.SetTextureRect(new CCRect(0, 0, barWidth, nosBarSprite.ContentSize.Height));
@@ -363,7 +363,7 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Game.Items
             this.ContentSize = prgBar.ContentSizeInPixels;
 
             var finishFlagSprite = new CCSprite(UIHelper.CI("game/gameprg_slider_flag"));
-            finishFlagSprite.Scale = prgBarH / (float)finishFlagSprite.ContentSize.Height;
+            finishFlagSprite.Scale = prgBarH / finishFlagSprite.ContentSize.Height;
             finishFlagSprite.AnchorPoint = new CCPoint(0, 1);
             // Puts the flag's right edge at half the bar width from the node origin, marking the
             // finish end of the track.

@@ -328,24 +328,24 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Game.Items
 				scorePanel.AddChild(scorePrizePanelScore);
 				
 				y = dh - dh / 100 * 24;
-				CCLabelBMFont scorePrizePanelKms = new CCLabelBMFont(GetScoreString(), "fonts/std-main-font-export.fnt");
+				CCLabelBMFont lblScore = new CCLabelBMFont(GetScoreString(), "fonts/std-main-font-export.fnt");
 				// Copies the fitted bonus label's scale so that both lines render at the same text
 				// size.
-				scorePrizePanelKms.Scale = scorePrizePanelScore.Scale;
-				scorePrizePanelKms.AnchorPoint = anchor;
-				scorePrizePanelKms.Position = new CCPoint(x, y);
-				scorePanel.AddChild(scorePrizePanelKms);
+				lblScore.Scale = scorePrizePanelScore.Scale;
+				lblScore.AnchorPoint = anchor;
+				lblScore.Position = new CCPoint(x, y);
+				scorePanel.AddChild(lblScore);
 				
 				// The final-result line goes one more line plus a spacer lower. It is 10% wider
 				// and 20% taller than the lines above, and drawn in yellow.
 				y = dh - dh / 100 * 24 - h * 2 - spacer;
 				w += w / 100 * 10;
 				h += h / 100 * 20;
-				CCLabelBMFontFit scorePrizePanelCoins = new CCLabelBMFontFit(GetFinalScoreString(), "fonts/std-main-font-export.fnt", w, h);
-				scorePrizePanelCoins.Color = CCColor3B.Yellow;
-				scorePrizePanelCoins.AnchorPoint = anchor;
-				scorePrizePanelCoins.Position = new CCPoint(x, y);
-				scorePanel.AddChild(scorePrizePanelCoins);
+				CCLabelBMFontFit lblFinalScore = new CCLabelBMFontFit(GetFinalScoreString(), "fonts/std-main-font-export.fnt", w, h);
+				lblFinalScore.Color = CCColor3B.Yellow;
+				lblFinalScore.AnchorPoint = anchor;
+				lblFinalScore.Position = new CCPoint(x, y);
+				scorePanel.AddChild(lblFinalScore);
 				
 				if (CDGameContext.CurrentChallenge.IsSinglePlayer)
 				{

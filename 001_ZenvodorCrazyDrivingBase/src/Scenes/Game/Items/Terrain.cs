@@ -315,11 +315,11 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Game.Items
             {
                 // Fill hillVertices, hillTexCoords and borderVertices with all the triangles in view
                 var hillTexture = Texture;
-                var ps = PathTexture;
+                var pathTexture = PathTexture;
 
-                var screenWidth = hillTexture.Width;
-                var pScreenWidth = ps.Width;
-                var pScreenHeight = ps.Height;
+                var hillTextureWidth = hillTexture.Width;
+                var pathTextureWidth = pathTexture.Width;
+                var pathTextureHeight = pathTexture.Height;
 
                 _nHillVertices = 0;
                 _nBorderVertices = 0;
@@ -364,30 +364,30 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Game.Items
 
                         // Each curve piece adds four vertices: bottom-left, bottom-right,
                         // top-left, top-right. The hill quad reaches down to y = 0, while the path
-                        // quad spans from pScreenHeight below the surface up to the surface.
+                        // quad spans from pathTextureHeight below the surface up to the surface.
                         _hillVertices[_nHillVertices] = new CCPoint(
                             pt0.X, 
                             offsetBot + 0);
                         _hillTexCoords[_nHillVertices] = new CCPoint(
-                            (pt0.X / screenWidth),
-                            (pt0.Y / screenWidth));
+                            (pt0.X / hillTextureWidth),
+                            (pt0.Y / hillTextureWidth));
                         _pathVertices[_nHillVertices] = new CCPoint(
                             pt0.X,
-                            pt0.Y - pScreenHeight);
+                            pt0.Y - pathTextureHeight);
                         _pathTexCoords[_nHillVertices] = new CCPoint(
-                            pt0.X / pScreenWidth,
+                            pt0.X / pathTextureWidth,
                             0.95f);
                         _nHillVertices++;
 
                         _hillVertices[_nHillVertices] = new CCPoint(pt1.X, offsetBot + 0);
                         _hillTexCoords[_nHillVertices] = new CCPoint(
-                            (pt1.X / screenWidth),
-                            (pt1.Y / screenWidth));
+                            (pt1.X / hillTextureWidth),
+                            (pt1.Y / hillTextureWidth));
                         _pathVertices[_nHillVertices] = new CCPoint(
                             pt1.X,
-                            pt1.Y - pScreenHeight);
+                            pt1.Y - pathTextureHeight);
                         _pathTexCoords[_nHillVertices] = new CCPoint(
-                            pt1.X / pScreenWidth,
+                            pt1.X / pathTextureWidth,
                             0.95f);
                         _nHillVertices++;
 
@@ -395,23 +395,23 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Game.Items
                             pt0.X,
                             (pt0.Y));
                         _hillTexCoords[_nHillVertices] = new CCPoint(
-                            (pt0.X / screenWidth),
+                            (pt0.X / hillTextureWidth),
                             0.01f);
                         _pathVertices[_nHillVertices] = new CCPoint(pt0.X,
                             pt0.Y);
                         _pathTexCoords[_nHillVertices] = new CCPoint(
-                            pt0.X / pScreenWidth,
+                            pt0.X / pathTextureWidth,
                             0.01f);
                         _nHillVertices++;
 
                         _hillVertices[_nHillVertices] = new CCPoint(pt1.X, (pt1.Y));
                         _hillTexCoords[_nHillVertices] = new CCPoint(
-                            (pt1.X / screenWidth),
+                            (pt1.X / hillTextureWidth),
                             0.01f);
                         _pathVertices[_nHillVertices] = new CCPoint(pt1.X,
                             pt1.Y);
                         _pathTexCoords[_nHillVertices] = new CCPoint(
-                            pt1.X / pScreenWidth,
+                            pt1.X / pathTextureWidth,
                             0.01f);
                         _nHillVertices++;
 
@@ -697,7 +697,7 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Game.Items
                 // These are half-extents in physics units. A 44 px by 20 px plank becomes 0.6875
                 // by 0.3125.
                 var itemHeight = bridgeItemHeight / 2 / 32;
-                var bridgeMassCoeff = 0.125f;
+                var bridgeItemOverlap = 0.125f;
 
                 foreach (var bridgePoint in bridges)
                 {
@@ -706,7 +706,7 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Game.Items
                         var itemWidth = bridgePoint.ItemWidth / 2 / 32;
                         // The collision box is widened by 0.125 units per half, so neighbouring
                         // planks overlap and leave no gaps for wheels.
-                        var size = itemWidth + bridgeMassCoeff;
+                        var size = itemWidth + bridgeItemOverlap;
                         PolygonShape polyShapeC = new PolygonShape(PolygonTools.CreateRectangle(
                             size,
                             itemHeight), 1);
@@ -873,23 +873,23 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Game.Items
         /// The score amounts must match those drawn on the labels in ResetHillVertices: 150, 350
         /// and 750.
         /// </summary>
-        void ApplySpecialItemEffect(SpecialPoints specialPoints)
+        void ApplySpecialItemEffect(SpecialPoints specialPoint)
         {
             var pointsScore = 0;
 
-            if (specialPoints.SpecialType == "p1")
+            if (specialPoint.SpecialType == "p1")
             {
                 pointsScore = 150;
             }
-            else if (specialPoints.SpecialType == "p2")
+            else if (specialPoint.SpecialType == "p2")
             {
                 pointsScore = 350;
             }
-            else if (specialPoints.SpecialType == "p3")
+            else if (specialPoint.SpecialType == "p3")
             {
                 pointsScore = 750;
             }
-            else if (specialPoints.SpecialType == "s")
+            else if (specialPoint.SpecialType == "s")
             {
                 parent.BoostVehicle();
                 UIHelper.PlayEffect("sounds/sfx/sfx_speed_item");
@@ -977,15 +977,15 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Game.Items
             #endregion
         }
 
-        void CheckFinishLineVisible(int _fromKeyPointI, int _toKeyPointI)
+        void CheckFinishLineVisible(int fromKeyPointI, int toKeyPointI)
         {
             // The flag sprite is created only once, the first time its X falls strictly between
             // the key point after the window start and the window end. An X of 0 or less means no
             // finish line exists.
             if (finishLinePosition.X > 0 && finishLineSprite == null)
             {
-                var p1 = _hillKeyPoints[_fromKeyPointI + 1];
-                var p2 = _hillKeyPoints[_toKeyPointI];
+                var p1 = _hillKeyPoints[fromKeyPointI + 1];
+                var p2 = _hillKeyPoints[toKeyPointI];
 
                 if (finishLinePosition.X > p1.X && finishLinePosition.X < p2.X)
                 {
@@ -1049,40 +1049,40 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Game.Items
             {
                 var screenSize = CCDirector.SharedDirector.WinSize;
 
-                var width = _hillKeyPoints[0].X / 32;
-                var height = _hillKeyPoints[0].Y / 32;
+                var posX = _hillKeyPoints[0].X / 32;
+                var posY = _hillKeyPoints[0].Y / 32;
                 var thickness = finishWallWidth;
                 var wheight = 150f;
                 _startWall = BodyFactory.CreateRectangle(_world, 
                     thickness,
                     wheight,
                     1f, 
-                    new Microsoft.Xna.Framework.Vector2(width, height));
+                    new Microsoft.Xna.Framework.Vector2(posX, posY));
                 _startWall.CollisionCategories = Category.Cat2;
                 _startWall.CollidesWith = Category.All;
 
-                width = _hillKeyPoints[_hillKeyPoints.Length - 1].X; //in px
-                width -= screenSize.Width / CDGameContext.CameraMinScale;
+                posX = _hillKeyPoints[_hillKeyPoints.Length - 1].X; //in px
+                posX -= screenSize.Width / CDGameContext.CameraMinScale;
 
-                width = width / 32;
-                height = _hillKeyPoints[_hillKeyPoints.Length - 1].Y / 32;
+                posX = posX / 32;
+                posY = _hillKeyPoints[_hillKeyPoints.Length - 1].Y / 32;
 
                 _endWall = BodyFactory.CreateRectangle(_world,
                     thickness,
                     wheight,
                     1f,
-                    new Microsoft.Xna.Framework.Vector2(width, height));
+                    new Microsoft.Xna.Framework.Vector2(posX, posY));
                 _endWall.CollisionCategories = Category.Cat2;
                 _endWall.CollidesWith = Category.All;
 
                 // The sensor sits 10 units (320 px) before the end wall, so the finish triggers
                 // before the car hits the wall. MaxX reports this sensor position.
-                width -= 10;
+                posX -= 10;
                 _endSensor = BodyFactory.CreateRectangle(_world,
                     thickness,
                     wheight,
                     1f,
-                    new Microsoft.Xna.Framework.Vector2(width, height));
+                    new Microsoft.Xna.Framework.Vector2(posX, posY));
                 _endSensor.IsSensor = true;
                 _endSensor.CollisionCategories = Category.Cat2;
                 _endSensor.CollidesWith = Category.Cat3 | Category.Cat4;
@@ -1090,8 +1090,8 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Game.Items
 
                 // The flag is placed in pixels at the sensor's left face.
                 finishLinePosition = new CCPoint(
-                    (width - (thickness / 2)) * 32,
-                    height * 32);
+                    (posX - (thickness / 2)) * 32,
+                    posY * 32);
             }
         }
 
