@@ -79,12 +79,12 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Common
             // The panel sits 15% of the free vertical space below the top rather than centred.
             // With height 480 and a 240 px dialog: margin 36, y = 480 − 120 − 36 = 324.
             float screenMargin = (winSize.Height - DialogRect.Size.Height) / 100 * 15;
-            float partsToL = winSize.Height - DialogRect.Size.Height / 2 - screenMargin;
+            float panelY = winSize.Height - DialogRect.Size.Height / 2 - screenMargin;
 
             DialogPanel = new CCNode();
             DialogPanel.AnchorPoint = new CCPoint(.5f, .5f);
             DialogPanel.ContentSize = new CCSize(DialogRect.Size.Width, DialogRect.Size.Height);
-            DialogPanel.Position = new CCPoint(winSize.Width / 2, partsToL);
+            DialogPanel.Position = new CCPoint(winSize.Width / 2, panelY);
             AddChild(DialogPanel);
 
             CCSprite background = new CCSprite("backgrounds/bg_dialog");

@@ -69,11 +69,11 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Common
                     int adId = supportedAds[new Random().Next(supportedAds.Length)];
 
                     CCSize winSize = CCDirector.SharedDirector.WinSize;
-                    // Despite the name this is an aspect ratio of 6:1. On a 480 px tall screen the
+                    // This is an aspect ratio of 6:1. On a 480 px tall screen the
                     // button is 67.2 px high and 403.2 px wide, centred at the bottom.
-                    float width = 6;
+                    float aspectRatio = 6;
                     float height = winSize.Height / 100 * 14;
-                    float menuWidth = height * width;
+                    float menuWidth = height * aspectRatio;
                     float menuX = winSize.Width / 2;
                     float menuY = height / 2;
 

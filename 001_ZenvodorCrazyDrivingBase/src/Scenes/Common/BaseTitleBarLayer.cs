@@ -104,15 +104,15 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Common
             float offsetX = winSize.Width / 100 * 1;
             float offsetY = winSize.Height / 100 * 1;
 
-            float wh2 = winSize.Height / 100 * 13;
-            float wh2offsetX = winSize.Width / 100 * 28;
+            float boxHeight = winSize.Height / 100 * 13;
+            float boxWidth = winSize.Width / 100 * 28;
                         
             // The coin box is 28% of screen width by 13% of height, anchored 1% in from the
             // top-right corner.
-            x = winSize.Width - offsetX - wh2offsetX / 2;
-            y = winSize.Height - offsetY - wh2 / 2;
+            x = winSize.Width - offsetX - boxWidth / 2;
+            y = winSize.Height - offsetY - boxHeight / 2;
                      
-            CDControlButton btnGold = UIHelper.CreateFixedSizeButton(UIHelper.CI("controls/coin_box"), wh2offsetX, wh2, x, y, " ");
+            CDControlButton btnGold = UIHelper.CreateFixedSizeButton(UIHelper.CI("controls/coin_box"), boxWidth, boxHeight, x, y, " ");
             btnGold.OnButtonTap += this.goldSpriteBtn_OnButtonTap;
             goldLabel = new CCLabelBMFontFit("0", "fonts/std-main-font-export.fnt", btnGold.ContentSize.Width / 100 * 57, btnGold.ContentSize.Height / 100 * 62);
             goldLabel.AnchorPoint = new CCPoint(1, 0);
@@ -132,25 +132,25 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Common
             x = x - (btnGold.ContentSizeInPixels.Width / 2 + offsetX);
             y = y + btnGold.ContentSizeInPixels.Height / 2;
                         
-            wh2 = btnGold.ContentSizeInPixels.Height;
-            wh2offsetX = winSize.Width / 100 * 25;
+            boxHeight = btnGold.ContentSizeInPixels.Height;
+            boxWidth = winSize.Width / 100 * 25;
 
             CCSprite pointsSprite = new CCSprite(UIHelper.CI("controls/points_box"));
             // Uses the smaller of the two ratios so the sprite fits inside both the coin box
             // height and 25% of screen width without distortion.
-            pointsSprite.Scale = Math.Min((float)(wh2) / pointsSprite.ContentSize.Height, (float)(wh2offsetX) / pointsSprite.ContentSize.Width);
+            pointsSprite.Scale = Math.Min(boxHeight / pointsSprite.ContentSize.Height, boxWidth / pointsSprite.ContentSize.Width);
             pointsSprite.AnchorPoint = new CCPoint(1, 1);
             pointsSprite.Position = new CCPoint(x, y);
             this.AddChild(pointsSprite);
             
             // Measured in the sprite's unscaled content space, because the label is a child and
             // inherits the sprite's scale.
-            wh2 = pointsSprite.ContentSize.Height / 100 * 62;
-            wh2offsetX = pointsSprite.ContentSize.Width / 100 * 65;
+            boxHeight = pointsSprite.ContentSize.Height / 100 * 62;
+            boxWidth = pointsSprite.ContentSize.Width / 100 * 65;
 
-            pointsLabel = new CCLabelBMFontFit("0", "fonts/std-main-font-export.fnt", wh2offsetX, wh2);
+            pointsLabel = new CCLabelBMFontFit("0", "fonts/std-main-font-export.fnt", boxWidth, boxHeight);
             pointsLabel.AnchorPoint = new CCPoint(1, 0);
-            pointsLabel.Position = new CCPoint(pointsSprite.ContentSize.Width / 100 * 94, pointsSprite.ContentSize.Height / 100 * 47 - wh2 / 2);
+            pointsLabel.Position = new CCPoint(pointsSprite.ContentSize.Width / 100 * 94, pointsSprite.ContentSize.Height / 100 * 47 - boxHeight / 2);
             pointsSprite.AddChild(pointsLabel);
 
             #endregion

@@ -49,7 +49,7 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Common
         protected override void CreateContent()
         {
             var btnSize = DialogPanel.ContentSize.Height / 100f * 34;
-            var textWidth = DialogPanel.ContentSize.Height / 100f * 5;
+            var btnGap = DialogPanel.ContentSize.Height / 100f * 5;
             var btnY = DialogPanel.ContentSize.Height/100*5;
 
             if (showConfirmOnly)
@@ -64,13 +64,13 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Common
                 // Buttons sit mirrored about the panel centre, offset by half a button plus a gap
                 // of 5% of panel height. E.g. panel 400×200: size 68, gap 10, cancel X 156,
                 // confirm X 244.
-                var btnX = ((DialogPanel.ContentSize.Width/2f) - (btnSize/2f)) - textWidth;
+                var btnX = ((DialogPanel.ContentSize.Width/2f) - (btnSize/2f)) - btnGap;
 
                 btnCancel = UIHelper.CreateSquareSizeButton(UIHelper.CI("controls/btn_cancel"), btnSize, btnX, btnY);
                 btnCancel.OnButtonTap += btnCancel_OnButtonTap;
                 DialogPanel.AddChild(btnCancel);
 
-                btnX = ((DialogPanel.ContentSize.Width/2f) + (btnSize/2f)) + textWidth;
+                btnX = ((DialogPanel.ContentSize.Width/2f) + (btnSize/2f)) + btnGap;
 
                 btnConfirm = UIHelper.CreateSquareSizeButton(UIHelper.CI("controls/btn_confirm"), btnSize, btnX, btnY);
                 btnConfirm.OnButtonTap += btnConfirm_OnButtonTap;

@@ -40,7 +40,7 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Common
         protected override void CreateContent()
         {
             var btnSize = DialogPanel.ContentSize.Height / 100f * 38;
-            var textWidth = DialogPanel.ContentSize.Height / 100f * 5;
+            var margin = DialogPanel.ContentSize.Height / 100f * 5;
             var btnY = 0f;
 
             if (showConfirmOnly)
@@ -52,13 +52,13 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Common
             }
             else
             {
-                var btnX = ((DialogPanel.ContentSize.Width / 2f) - (btnSize / 2f)) - textWidth;
+                var btnX = ((DialogPanel.ContentSize.Width / 2f) - (btnSize / 2f)) - margin;
 
                 btnCancel = UIHelper.CreateSquareSizeButton(UIHelper.CI("controls/btn_cancel"), btnSize, btnX, btnY);
                 btnCancel.OnButtonTap += btnCancel_OnButtonTap;
                 DialogPanel.AddChild(btnCancel);
 
-                btnX = ((DialogPanel.ContentSize.Width / 2f) + (btnSize / 2f)) + textWidth;
+                btnX = ((DialogPanel.ContentSize.Width / 2f) + (btnSize / 2f)) + margin;
 
                 btnConfirm = UIHelper.CreateSquareSizeButton(UIHelper.CI("controls/btn_confirm"), btnSize, btnX, btnY);
                 btnConfirm.OnButtonTap += btnConfirm_OnButtonTap;
@@ -68,7 +68,7 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Common
             var boxWidth = DialogPanel.ContentSize.Width / 100f * 80f;
             var boxY = DialogPanel.ContentSize.Height / 100f * 10;
             // Reused here as the text's left margin, 10% of panel width.
-            textWidth = DialogPanel.ContentSize.Width / 100f * 10;
+            margin = DialogPanel.ContentSize.Width / 100f * 10;
 
             // Scale so 30 'a' glyphs span the box: e.g. box 320 with 30 glyphs measuring 640 gives
             // 0.5.
@@ -80,7 +80,7 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Common
             contentText.Scale = targetSize;
             // Top-left anchor makes the text grow downward from 10% below the panel top.
             contentText.AnchorPoint = new CCPoint(0, 1f);
-            contentText.Position = new CCPoint(textWidth, DialogPanel.ContentSize.Height - boxY);
+            contentText.Position = new CCPoint(margin, DialogPanel.ContentSize.Height - boxY);
             DialogPanel.AddChild(contentText);
         }
 
