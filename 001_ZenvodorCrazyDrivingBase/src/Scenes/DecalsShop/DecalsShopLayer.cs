@@ -164,8 +164,8 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.DecalsShop
 				items.Add(new DecalListItem(decal, false, true));
 
             //purchasable decals
-            var nonUsed = DecalHelper.GetPurchasableDecals(CDContext.SelectedVehicle);
-            foreach (var decal in nonUsed)
+            var purchasable = DecalHelper.GetPurchasableDecals(CDContext.SelectedVehicle);
+            foreach (var decal in purchasable)
                 items.Add(new DecalListItem(decal, false, false));
 		}
 
@@ -222,8 +222,8 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.DecalsShop
 			float itemContainerWidth = ws.Width / 100 * 35;
 			float itemContainerHeight = ws.Height / 100 * 64;
 
-			float itX = ws.Height / 100 * 18;
-			float itY = ws.Width - itemContainerWidth - ws.Width / 100 * 3;
+			float itY = ws.Height / 100 * 18;
+			float itX = ws.Width - itemContainerWidth - ws.Width / 100 * 3;
 
 			//item container
 			CCSprite itemSprite = new CCSprite(UIHelper.CI("controls/list_item_bg01"));
@@ -236,19 +236,19 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.DecalsShop
 			listPanel.Direction = CCScrollViewDirection.Vertical;
 			listPanel.Delegate = this;
 			listPanel.VerticalFillOrder = CCTableViewVerticalFillOrder.TopDown;
-			listPanel.Position = new CCPoint(itY, itX);
+			listPanel.Position = new CCPoint(itX, itY);
 			AddChild(listPanel, -1);
 			listPanel.ReloadData();
 
 			// The in-animation waits 0.3 s and the out-animation only 0.1 s (or none for the other
 			// panels). This lets the outgoing panel leave before the incoming one settles.
 			CCDelayTime inDelay = new CCDelayTime(0.3F);
-			var inAnim = new CCMoveTo(0.6F, new CCPoint(itY, itX));
+			var inAnim = new CCMoveTo(0.6F, new CCPoint(itX, itY));
 			var inAnim2 = new CCEaseElasticOut(inAnim);
 			listPanelAnimIn = new CCSequence(inDelay, inAnim2);
 
 			CCDelayTime outDelay = new CCDelayTime(0.1F);
-			var outAnim = new CCMoveTo(0.3F, new CCPoint(itY + ws.Width, itX));
+			var outAnim = new CCMoveTo(0.3F, new CCPoint(itX + ws.Width, itY));
 			var outAnim2 = new CCEaseBackIn(outAnim);
 			listPanelAnimOut = new CCSequence(outDelay, outAnim2);
 		}
@@ -441,42 +441,42 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.DecalsShop
 
 			// Three rows of buttons share the panel height with two gaps between them. Each button
 			// is then made square using the smaller of the two computed sides.
-			float btnWidth = (panelHeight - (btnGap * 2)) / 3;
-			float btnHeight = (panelWidth - btnHGap) / 2;
-			if (btnWidth > btnHeight)
-				btnWidth = btnHeight;
-			else if (btnHeight > btnWidth)
+			float btnHeight = (panelHeight - (btnGap * 2)) / 3;
+			float btnWidth = (panelWidth - btnHGap) / 2;
+			if (btnHeight > btnWidth)
 				btnHeight = btnWidth;
+			else if (btnWidth > btnHeight)
+				btnWidth = btnHeight;
 
             //first line
-			float btnPosY = panelHeight - (btnWidth / 2);
-			float btnPosX = btnHeight / 2;
+			float btnPosY = panelHeight - (btnHeight / 2);
+			float btnPosX = btnWidth / 2;
 
-			btnRotateAClock = CreateSquareSizeButton(UIHelper.CI("controls/btn_rotate_aclock"), btnHeight, btnPosX, btnPosY);
+			btnRotateAClock = CreateSquareSizeButton(UIHelper.CI("controls/btn_rotate_aclock"), btnWidth, btnPosX, btnPosY);
 			editPanel.AddChild(btnRotateAClock);
 
-			btnPosX += btnHeight + btnHGap;
-			btnRotateClock = CreateSquareSizeButton(UIHelper.CI("controls/btn_rotate_clock"), btnHeight, btnPosX, btnPosY);
+			btnPosX += btnWidth + btnHGap;
+			btnRotateClock = CreateSquareSizeButton(UIHelper.CI("controls/btn_rotate_clock"), btnWidth, btnPosX, btnPosY);
 			editPanel.AddChild(btnRotateClock);
 
             //second line
-			btnPosX = btnHeight / 2;
-			btnPosY -= btnWidth + btnGap;
-			btnZoomIn = CreateSquareSizeButton(UIHelper.CI("controls/btn_zoom_in"), btnHeight, btnPosX, btnPosY);
+			btnPosX = btnWidth / 2;
+			btnPosY -= btnHeight + btnGap;
+			btnZoomIn = CreateSquareSizeButton(UIHelper.CI("controls/btn_zoom_in"), btnWidth, btnPosX, btnPosY);
 			editPanel.AddChild(btnZoomIn);
 
-			btnPosX += btnHeight + btnHGap;
-			btnZoomOut = CreateSquareSizeButton(UIHelper.CI("controls/btn_zoom_out"), btnHeight, btnPosX, btnPosY);
+			btnPosX += btnWidth + btnHGap;
+			btnZoomOut = CreateSquareSizeButton(UIHelper.CI("controls/btn_zoom_out"), btnWidth, btnPosX, btnPosY);
 			editPanel.AddChild(btnZoomOut);
 
-			btnPosX = btnHeight / 2;
-			btnPosY -= btnWidth + btnGap;
-			var btnCancel = CreateSquareSizeButton(UIHelper.CI("controls/btn_cancel"), btnHeight, btnPosX, btnPosY);
+			btnPosX = btnWidth / 2;
+			btnPosY -= btnHeight + btnGap;
+			var btnCancel = CreateSquareSizeButton(UIHelper.CI("controls/btn_cancel"), btnWidth, btnPosX, btnPosY);
 			btnCancel.OnButtonTap += new CCButtonTapDelegate(btnCancelEdit_OnButtonTap);
 			editPanel.AddChild(btnCancel);
 
-			btnPosX += btnHeight + btnHGap;
-			var btnConfirm = CreateSquareSizeButton(UIHelper.CI("controls/btn_confirm"), btnHeight, btnPosX, btnPosY);
+			btnPosX += btnWidth + btnHGap;
+			var btnConfirm = CreateSquareSizeButton(UIHelper.CI("controls/btn_confirm"), btnWidth, btnPosX, btnPosY);
 			btnConfirm.OnButtonTap += new CCButtonTapDelegate(btnConfirmEdit_OnButtonTap);
 			editPanel.AddChild(btnConfirm);
 

@@ -74,7 +74,7 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.PaintShop
             // Panel height is the window height minus 33% of it, used by both picker and button
             // sizes.
             float cph = wsize.Height - vert_padding - hoz_padding;
-            float cpx = wsize.Height - hoz_padding;
+            float cpy = wsize.Height - hoz_padding;
             float offx = wsize.Width - cpw - wsize.Width/100f * 3f;
 
             colorPanel = new CCNode();
@@ -82,8 +82,8 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.PaintShop
             colorPanel.ContentSize = new CCSize(cpw, cph);
 
             float ccw = cph / 100f * 70f;
-            float ccx = cph - ccw / 2f;
-            float ccy = cpw / 2f;
+            float ccy = cph - ccw / 2f;
+            float ccx = cpw / 2f;
 
             this.colorPicker = new CCControlColourPicker();
             colorPicker.Scale = ccw / colorPicker.ContentSize.Height;
@@ -91,12 +91,10 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.PaintShop
             // the height.
             float addButtonWidth = colorPicker.ContentSizeInPixels.Height - colorPicker.ContentSize.Height;
             float addButtonHeight = colorPicker.ContentSizeInPixels.Height - colorPicker.ContentSize.Height;
-            ccy += addButtonWidth / 2f;
-            ccx += addButtonHeight / 2f;
+            ccx += addButtonWidth / 2f;
+            ccy += addButtonHeight / 2f;
             colorPicker.AnchorPoint = new CCPoint(0.5f, 0.5f);
-            // The x and y values are kept in ccy and ccx, so the arguments are in that order on
-            // purpose.
-            colorPicker.Position = new CCPoint(ccy, ccx);
+            colorPicker.Position = new CCPoint(ccx, ccy);
 
             colorPicker.AddTargetWithActionForControlEvents(this, ColorPickerValueChanged, CCControlEvent.ValueChanged);
             colorPanel.AddChild(colorPicker);
@@ -104,25 +102,25 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.PaintShop
             float bs = cpw / 100f * 18f;
             float by = cph / 100f * 30f;
 
-            ccx = by / 2f;
+            ccy = by / 2f;
 
-            ccy = cpw / 2f - bs / 2f - by / 2f;
-            CDControlButton btnCancel = CreateSquareSizeButton(UIHelper.CI("controls/btn_cancel"), by, ccy, ccx);
+            ccx = cpw / 2f - bs / 2f - by / 2f;
+            CDControlButton btnCancel = CreateSquareSizeButton(UIHelper.CI("controls/btn_cancel"), by, ccx, ccy);
             btnCancel.OnButtonTap += btnCancel_OnButtonTap;
             colorPanel.AddChild(btnCancel);
-            ccy = cpw / 2f + bs / 2f + by / 2f;
-            CDControlButton btnConfirm = CreateSquareSizeButton(UIHelper.CI("controls/btn_confirm"), by, ccy, ccx);
+            ccx = cpw / 2f + bs / 2f + by / 2f;
+            CDControlButton btnConfirm = CreateSquareSizeButton(UIHelper.CI("controls/btn_confirm"), by, ccx, ccy);
             btnConfirm.OnButtonTap += btnConfirm_OnButtonTap;
             colorPanel.AddChild(btnConfirm);
 
             // The panel starts one window width to the right, off screen, and the animations move
             // it between there and offx.
-            colorPanel.Position = new CCPoint(offx + wsize.Width, cpx);
+            colorPanel.Position = new CCPoint(offx + wsize.Width, cpy);
             CCDelayTime delay = new CCDelayTime(0.3f);
-            CCMoveTo mvt = new CCMoveTo(0.6f, new CCPoint(offx, cpx));
+            CCMoveTo mvt = new CCMoveTo(0.6f, new CCPoint(offx, cpy));
             CCEaseElasticOut easeIn = new CCEaseElasticOut(mvt);
             colorPanelAnimIn = new CCSequence(delay, easeIn);
-            colorPanelAnimOut = new CCEaseBackIn(new CCMoveTo(0.3f, new CCPoint(offx + wsize.Width, cpx)));
+            colorPanelAnimOut = new CCEaseBackIn(new CCMoveTo(0.3f, new CCPoint(offx + wsize.Width, cpy)));
             this.AddChild(colorPanel);
         }
         #endregion

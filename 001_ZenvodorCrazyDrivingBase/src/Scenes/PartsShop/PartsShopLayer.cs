@@ -97,13 +97,13 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.PartsShop
 
 			foreach (Upgrade u in available) {
 				if (u.CategoryCode == selectedCategory.Code) {
-					bool applie = applied.Contains (u);
+					bool isApplied = applied.Contains (u);
 
-					upgrades.Add (new UpgradeItem (u, applie, !applie));
+					upgrades.Add (new UpgradeItem (u, isApplied, !isApplied));
 				}
 			}
-			List<Upgrade> un = UpgradeHelper.GetPurchasableUpgradesByCategory (CDContext.SelectedVehicle, selectedCategory.Code);
-			foreach (Upgrade u in un) {
+			List<Upgrade> purchasable = UpgradeHelper.GetPurchasableUpgradesByCategory (CDContext.SelectedVehicle, selectedCategory.Code);
+			foreach (Upgrade u in purchasable) {
 				upgrades.Add (new UpgradeItem (u, false, false));
 			}
 			// Must run after the list is rebuilt so the table asks for the new count and cells.
@@ -131,10 +131,10 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.PartsShop
 			float panelHeight = CCDirector.SharedDirector.WinSize.Height / 100f * 64f;
 
 			//below titlebar
-			float bottomToRight = CCDirector.SharedDirector.WinSize.Height / 100f * 18f;
+			float panelY = CCDirector.SharedDirector.WinSize.Height / 100f * 18f;
 
 			// is aligned to the right with a small margin
-			float leftFromBottom = CCDirector.SharedDirector.WinSize.Width
+			float panelX = CCDirector.SharedDirector.WinSize.Width
 				- panelWidth - CCDirector.SharedDirector.WinSize.Width / 100f * 3f;
 
 			//for proper cell scaling create a background sprite
@@ -155,7 +155,7 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.PartsShop
 			catListPanel.Delegate = this;
 			catListPanel.VerticalFillOrder = CCTableViewVerticalFillOrder.kCCTableViewFillTopDown;
 
-			catListPanel.Position = new CCPoint (leftFromBottom, bottomToRight);
+			catListPanel.Position = new CCPoint (panelX, panelY);
 
 			// Z order -1 keeps the list under the title bar and dialogs added later.
 			AddChild (catListPanel, -1);
@@ -164,7 +164,7 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.PartsShop
 
 			//prepare animation
 			CCDelayTime wait = new CCDelayTime (0.3f);
-			CCMoveTo moveIn = new CCMoveTo (0.5f, new CCPoint (leftFromBottom, bottomToRight));
+			CCMoveTo moveIn = new CCMoveTo (0.5f, new CCPoint (panelX, panelY));
 			CCEaseElasticOut elasticIn = new CCEaseElasticOut (moveIn);
 
 			// The animation objects are built once and reused on every swap, so the in and out
@@ -174,7 +174,7 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.PartsShop
 			CCDelayTime wait1 = new CCDelayTime (0.1f);
 			// Off-screen position is the resting x shifted by one full screen width to the right,
 			// the same place the items panel starts.
-			CCMoveTo moveOut = new CCMoveTo (0.3f, new CCPoint (leftFromBottom + CCDirector.SharedDirector.WinSize.Width, bottomToRight));
+			CCMoveTo moveOut = new CCMoveTo (0.3f, new CCPoint (panelX + CCDirector.SharedDirector.WinSize.Width, panelY));
 			CCEaseBackIn elasticOut = new CCEaseBackIn (moveOut);
 
 			catListPanelAnimOut = new CCSequence (wait1, elasticOut);
@@ -190,10 +190,10 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.PartsShop
 			float panelHeight = CCDirector.SharedDirector.WinSize.Height / 100f * 64f;
 
 			//below titlebar
-			float bottomToRight = CCDirector.SharedDirector.WinSize.Height / 100f * 18f;
+			float panelY = CCDirector.SharedDirector.WinSize.Height / 100f * 18f;
 
 			// is aligned to the right with a small margin
-			float leftFromBottom = CCDirector.SharedDirector.WinSize.Width
+			float panelX = CCDirector.SharedDirector.WinSize.Width
 				- panelWidth - CCDirector.SharedDirector.WinSize.Width / 100f * 3f;
 
 			//for proper cell scaling create a background sprite
@@ -213,19 +213,19 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.PartsShop
 			itemsListPanel.VerticalFillOrder = CCTableViewVerticalFillOrder.kCCTableViewFillTopDown;
 
 			// Starts one screen width to the right, so it is hidden until its in animation runs.
-			itemsListPanel.Position = new CCPoint (leftFromBottom + CCDirector.SharedDirector.WinSize.Width, bottomToRight);
+			itemsListPanel.Position = new CCPoint (panelX + CCDirector.SharedDirector.WinSize.Width, panelY);
 
 			AddChild (itemsListPanel, -1);
 
 			//prepare animation
 			CCDelayTime wait = new CCDelayTime (0.3f);
-			CCMoveTo moveIn = new CCMoveTo (0.5f, new CCPoint (leftFromBottom, bottomToRight));
+			CCMoveTo moveIn = new CCMoveTo (0.5f, new CCPoint (panelX, panelY));
 			CCEaseElasticOut elasticIn = new CCEaseElasticOut (moveIn);
 
 			itemsListPanelAnimIn = new CCSequence (wait, elasticIn);
 
 			CCDelayTime wait1 = new CCDelayTime (0.1f);
-			CCMoveTo moveOut = new CCMoveTo (0.3f, new CCPoint (leftFromBottom + CCDirector.SharedDirector.WinSize.Width, bottomToRight));
+			CCMoveTo moveOut = new CCMoveTo (0.3f, new CCPoint (panelX + CCDirector.SharedDirector.WinSize.Width, panelY));
 			CCEaseBackIn elasticOut = new CCEaseBackIn (moveOut);
 
 			itemsListPanelAnimOut = new CCSequence (wait1, elasticOut);

@@ -348,14 +348,14 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Tuning
             float bty = btnHeight / 2;
 
             float btx = w / 2 - btnWidth / 2 - btnHeight / 2;
-            var btn1 = CreateSquareSizeButton(UIHelper.CI("controls/btn_cancel"), btnHeight, btx, bty);
-            btn1.OnButtonTap += new CCButtonTapDelegate(btnCancelValues_OnButtonTap);
-            valuesPanel.AddChild(btn1);
+            var btnCancel = CreateSquareSizeButton(UIHelper.CI("controls/btn_cancel"), btnHeight, btx, bty);
+            btnCancel.OnButtonTap += new CCButtonTapDelegate(btnCancelValues_OnButtonTap);
+            valuesPanel.AddChild(btnCancel);
 
             btx = w / 2 + btnWidth / 2 + btnHeight / 2;
-            var btn2 = CreateSquareSizeButton(UIHelper.CI("controls/btn_confirm"), btnHeight, btx, bty);
-            btn2.OnButtonTap += new CCButtonTapDelegate(btnConfirmValues_OnButtonTap);
-            valuesPanel.AddChild(btn2);
+            var btnConfirm = CreateSquareSizeButton(UIHelper.CI("controls/btn_confirm"), btnHeight, btx, bty);
+            btnConfirm.OnButtonTap += new CCButtonTapDelegate(btnConfirmValues_OnButtonTap);
+            valuesPanel.AddChild(btnConfirm);
 
             currentValues = TuningHelper.GetTuningValuesByCategory(selectedConfig, selectedCategory.Code);
 
@@ -626,7 +626,7 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Tuning
                 {
                     cell.Tag = idx;
 
-                    CCNode itemContent = (CCNode)cell.Children[0];
+                    CCNode itemContent = cell.Children[0];
                     CCLabelBMFont lbl = (CCLabelBMFont)itemContent.GetChildByTag(200);
                     lbl.Text = itm.Name;
                 }
@@ -673,7 +673,7 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Tuning
                 {
                     cell.Tag = idx;
 
-                    CCNode itemContent = (CCNode)cell.Children[0];
+                    CCNode itemContent = cell.Children[0];
                     CCLabelBMFont lbl = (CCLabelBMFont)itemContent.GetChildByTag(200);
                     lbl.Text = itm.Name;
                 }
