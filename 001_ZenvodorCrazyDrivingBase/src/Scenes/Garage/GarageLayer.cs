@@ -220,8 +220,8 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Garage
 
             this.statsPanelAnimIn = new CCSequence(delay, easeElastinOut);
 
-            CCMoveTo moveTo2 = new CCMoveTo(SCROLL_TIME_SEC_OUT, new CCPoint(panelX + ws.Width, panelYaux));
-            CCEaseBackIn easeBackIn = new CCEaseBackIn(moveTo2);
+            CCMoveTo moveOut = new CCMoveTo(SCROLL_TIME_SEC_OUT, new CCPoint(panelX + ws.Width, panelYaux));
+            CCEaseBackIn easeBackIn = new CCEaseBackIn(moveOut);
             CCCallFunc callClearStats = new CCCallFunc(ClearStats);
 
             // Both actions are built once and reused on every show or hide. After the panel has
@@ -390,7 +390,7 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Garage
                     {
                         // Sub-row buttons carry tags offset by 100. After removing the offset, 0
                         // is paint, 1 is decals and 2 is back.
-                        tag -= 100;
+                        tag -= IDX_SUBMENU_BUTTONS;
 
                         if (tag == IDX_CUST_BACK)
                         {

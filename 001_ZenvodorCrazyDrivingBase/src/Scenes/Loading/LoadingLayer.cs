@@ -177,11 +177,11 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Loading
 		{
 			try
 			{
-				DateTime n = DateTime.Now;
+				DateTime now = DateTime.Now;
 				
 				// Sleeps for the rest of the minimum show time; with 500 ms elapsed it waits
 				// another 1500 ms before opening the main menu.
-				int elapsedMS = (int)((n - startTime).TotalMilliseconds);
+				int elapsedMS = (int)((now - startTime).TotalMilliseconds);
 				if (elapsedMS < MIN_SHOW_TIME_MS)
 				{
 					Thread.Sleep(MIN_SHOW_TIME_MS - elapsedMS);
@@ -191,8 +191,8 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Loading
 			{
 			}
 
-			MainScene st = new MainScene();
-			this.NavigateTo(st, false);
+			MainScene scene = new MainScene();
+			this.NavigateTo(scene, false);
 		}
 		#endregion
 	}

@@ -102,20 +102,20 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.Main
             lbl.Position = new CCPoint(bx, by);
             DialogPanel.AddChild(lbl);
             //Switch
-            var sw2 = new CCControlSwitch(new CCSprite("extensions/switch-mask"), new CCSprite("extensions/switch-on"),
+            var swt = new CCControlSwitch(new CCSprite("extensions/switch-mask"), new CCSprite("extensions/switch-on"),
                 new CCSprite("extensions/switch-off"), new CCSprite("extensions/switch-thumb"));
             // Scales the switch so its height equals one label row.
-            sw2.Scale = sh / sw2.ContentSize.Height;
-            sw2.AnchorPoint = new CCPoint(0.5f, 0.5f);
+            swt.Scale = sh / swt.ContentSize.Height;
+            swt.AnchorPoint = new CCPoint(0.5f, 0.5f);
             float sy = by - lbl.ContentSizeInPixels.Height / 2f;
             // Right-aligns the switch with the same 15% margin the label has on the left.
-            float sx = pw - lsw - sw2.ContentSizeInPixels.Width / 2f;
-            sw2.Position = new CCPoint(sx, sy);
-            sw2.Tag = idx;
-            sw2.SetOn(isOn);
-            sw2.AddTargetWithActionForControlEvents(this, valueChanged, CCControlEvent.ValueChanged);
-            DialogPanel.AddChild(sw2);
-            return sw2;
+            float sx = pw - lsw - swt.ContentSizeInPixels.Width / 2f;
+            swt.Position = new CCPoint(sx, sy);
+            swt.Tag = idx;
+            swt.SetOn(isOn);
+            swt.AddTargetWithActionForControlEvents(this, valueChanged, CCControlEvent.ValueChanged);
+            DialogPanel.AddChild(swt);
+            return swt;
         }
 
         public void valueChanged (object sender, CCControlEvent controlEvent)

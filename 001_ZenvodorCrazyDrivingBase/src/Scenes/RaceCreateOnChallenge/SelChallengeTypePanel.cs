@@ -66,10 +66,10 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.RaceCreateOnChallenge
                     py -= bgh + lineHeight;
                 }
 
-                CCNode r = new CCNode();
-                r.AnchorPoint = new CCPoint(0.5f, 0.5f);
-                r.Position = new CCPoint(px, py);
-                this.AddChild(r);
+                CCNode cardNode = new CCNode();
+                cardNode.AnchorPoint = new CCPoint(0.5f, 0.5f);
+                cardNode.Position = new CCPoint(px, py);
+                this.AddChild(cardNode);
 
                 CDControlButton bgItem = UIHelper.CreateFixedSizeButton(UIHelper.CI(GetBackgroundIcon(challengeType)), bgw, bgh, 0, 0, " ");
                 bgItem.AnchorPoint = new CCPoint(0.5f, 0.5f);
@@ -78,7 +78,7 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.RaceCreateOnChallenge
                 // code.
                 bgItem.UserData = challengeType;
                 bgItem.OnButtonTap += new CCButtonTapDelegate(bgItem_OnButtonTap);
-                r.AddChild(bgItem);
+                cardNode.AddChild(bgItem);
 
                 CCSprite typeIcon = new CCSprite(UIHelper.CI(GetChallengeTypeIcon(challengeType)));
                 typeIcon.AnchorPoint = new CCPoint(0.5f, 0.5f);

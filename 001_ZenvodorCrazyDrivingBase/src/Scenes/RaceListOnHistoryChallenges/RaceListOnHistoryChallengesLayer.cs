@@ -304,32 +304,32 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.RaceListOnHistoryChallenges
             {
                 cell = new CCTableViewCell();
 
-                CCNode r = new CCNode();
-                r.ContentSize = new CCSize(listItemWidth, listItemHeight);
+                CCNode cellNode = new CCNode();
+                cellNode.ContentSize = new CCSize(listItemWidth, listItemHeight);
                 // The wrapper node is vertically centred in the cell through its 0.5 Y anchor.
-                r.Position = new CCPoint(0, listItemHeight / 2f);
-                r.AnchorPoint = new CCPoint(0, 0.5f);
+                cellNode.Position = new CCPoint(0, listItemHeight / 2f);
+                cellNode.AnchorPoint = new CCPoint(0, 0.5f);
 
                 RaceOnChallengesHistoryListItem item = new RaceOnChallengesHistoryListItem(challenges[idx], listItemWidth, listItemHeight);
                 item.Position = new CCPoint(listItemWidth / 2f, listItemHeight / 2f);
                 item.AnchorPoint = new CCPoint(0.5f, 0.5f);
                 item.ItemTapped += new RaceOnChallengesHistoryListItem.ItemTappedDelegate(item_ItemTapped);
-                r.AddChild(item);
+                cellNode.AddChild(item);
 
-                cell.AddChild(r);
+                cell.AddChild(cellNode);
             }
             else
             {
-                CCNode p = cell.Children[0];
+                CCNode cellNode = cell.Children[0];
                 // Reused cells drop the old item and its tap handler before the new one is added.
-                p.RemoveAllChildrenWithCleanup(true);
+                cellNode.RemoveAllChildrenWithCleanup(true);
                 RaceOnChallengesHistoryListItem item = new RaceOnChallengesHistoryListItem(challenges[idx], listItemWidth, listItemHeight);
                 // Unlike the first-creation path, the item is left-anchored inside the wrapper;
                 // with equal widths both give the same on-screen position.
                 item.Position = new CCPoint(0, listItemHeight / 2f);
                 item.AnchorPoint = new CCPoint(0, 0.5f);
                 item.ItemTapped += new RaceOnChallengesHistoryListItem.ItemTappedDelegate(item_ItemTapped);
-                p.AddChild(item);
+                cellNode.AddChild(item);
             }
             return cell;
         }

@@ -305,7 +305,7 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.RaceListOnOpenTournaments
             }
             else
             {
-                CCNode itemPanel = (CCNode)cell.Children[0];
+                CCNode itemPanel = cell.Children[0];
                 itemPanel.RemoveAllChildrenWithCleanup(true);
 
                 CreateItemPanelItems(itemPanel, idx);

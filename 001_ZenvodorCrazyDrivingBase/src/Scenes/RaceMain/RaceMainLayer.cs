@@ -545,7 +545,7 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.RaceMain
 					{
 						// Submenu buttons are told apart from the main buttons by tags offset by
 						// 100, so tag 100 is the first submenu entry.
-						index -= 100;
+						index -= IDX_SUBMENU_BUTTONS;
 						
 						if(index == IDX_ON_CHALLENGES_OPEN) {
 							if(CheckNoOpenChallenges()) {
@@ -566,7 +566,7 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.RaceMain
 					}
                     else if(isShowingSubmenuTournaments) 
                     {
-                        index -= 100;
+                        index -= IDX_SUBMENU_BUTTONS;
                         
                         if(index == IDX_ON_TOURNAMENTS_OPEN) {
                             if(CheckNoOpenTournaments()) {

@@ -310,7 +310,7 @@ namespace Zenvodor.CrazyDrivingBase.Scenes.VehicleSelection
 			// eases to the origin.
 			vehiclesPanel.Position = new CCPoint((scrollLeft ? 1 : -1) * winSize.Width, 0);
 			var moveIn = new CCMoveTo(SCROLL_TIME_SEC_IN, new CCPoint(0f, 0f));
-			var moveInAction = new CCEaseExponentialOut((CCActionInterval)moveIn);
+			var moveInAction = new CCEaseExponentialOut(moveIn);
 			vehiclesPanel.RunAction(moveInAction);
 
 		}
