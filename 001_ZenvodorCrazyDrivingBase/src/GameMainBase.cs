@@ -42,8 +42,7 @@ namespace Zenvodor.CrazyDrivingBase
 
 			// A tick is 100 ns, so 333333 ticks is about 33.3 ms per frame, and 10,000,000 /
 			// 333333 gives roughly 30 frames per second.
-			long target = 333333; // 30 fps
-			TargetElapsedTime = TimeSpan.FromTicks(target);
+			TargetElapsedTime = TimeSpan.FromTicks(333333); // 30 fps
 			IsFixedTimeStep = true;
 			InactiveSleepTime = TimeSpan.FromSeconds(1);
 
